@@ -7,9 +7,8 @@ using Umeng;
 #endif
 using UnityEngine;
 using UnityEngine.UI;
-using MediaPlayer;
-using MelriTro;
 using LitJson;
+using JL;
 
 public class ControlController : MonoBehaviour
 {

@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
+using JL;
 using UnityEngine.SceneManagement;
 
 /// <summary>
@@ -327,7 +328,7 @@ public class KDControlController : MonoBehaviour
 		if(focus){
 			// DetectHardware updates App.hardware itself, so its return value is not needed here.
 			DetectHardware();
-			if(App.hardware != HardwardType.Undetected){
+			if(App.hardware != HardwardType.None){
                 Connect(App.hardware);
 			}
 		}
@@ -391,7 +392,7 @@ public class KDControlController : MonoBehaviour
 			// that already exists.
 			if(protocolController == null){
 				GameObject controllerObj = GameObject.Instantiate(jieLiProtocolObj);
-				KD_SYSAREN_Controller controller = controllerObj.GetComponent<KD_SYSAREN_Controller>();
+				JL_SYSAREN_Controller controller = controllerObj.GetComponent<JL_SYSAREN_Controller>();
 				controller.leftJoystick = leftJoystick;
 				controller.rightJoystick = rightJoystick;
 				controller.recodingGroup = recodingGroup;
@@ -561,7 +562,7 @@ public class KDControlController : MonoBehaviour
 		Debug.Log("当前SSID " + ssid);
 
 		HardwardType type = DetectHardware();
-		if(type == HardwardType.Undetected) {
+		if(type == HardwardType.None) {
 		}else if (type == HardwardType.JieLi) {
 			SwitchHardware(type);
 			Connect(type);
@@ -605,8 +606,8 @@ public class KDControlController : MonoBehaviour
 			controlWrapper.gameObject.SetActive(true);
 			showHideButton.GetComponentInChildren<Text>().text = "On";
 
-			if(protocolController is KD_SYSAREN_Controller){
-				KD_SYSAREN_Controller protocol = protocolController as KD_SYSAREN_Controller;
+			if(protocolController is JL_SYSAREN_Controller){
+				JL_SYSAREN_Controller protocol = protocolController as JL_SYSAREN_Controller;
 				protocol.pause = false;
 			}else if(protocolController is Realtek_SYSAREN_Controller) {
 				Realtek_SYSAREN_Controller protocol = protocolController as Realtek_SYSAREN_Controller;
@@ -621,8 +622,8 @@ public class KDControlController : MonoBehaviour
             showHideButton.GetComponentInChildren<Text>().text = "Off";
 
 
-			if(protocolController is KD_SYSAREN_Controller){
-				KD_SYSAREN_Controller protocol = protocolController as KD_SYSAREN_Controller;
+			if(protocolController is JL_SYSAREN_Controller){
+				JL_SYSAREN_Controller protocol = protocolController as JL_SYSAREN_Controller;
 				protocol.pause = true;
 			}else if(protocolController is Realtek_SYSAREN_Controller) {
 				Realtek_SYSAREN_Controller protocol = protocolController as Realtek_SYSAREN_Controller;

@@ -297,7 +297,7 @@ public class QuadeTorControlController : MonoBehaviour {
             // Returning to the app re-checks the network, since the user may have changed Wi-Fi
             // while away.
             DetectHardware();
-            if (HardwardType.Unknown != App.hardware) {
+            if (HardwardType.None != App.hardware) {
                 Connect(App.hardware);
             }
         }
@@ -340,7 +340,7 @@ public class QuadeTorControlController : MonoBehaviour {
                 // Connect calls CreateClient again.
                 remoteDevice.isConnected = false;
             }
-            App.hardware = HardwardType.Unknown;
+            App.hardware = HardwardType.None;
         }
         return App.hardware;
     }
@@ -359,7 +359,7 @@ public class QuadeTorControlController : MonoBehaviour {
             // first controller that was made.
             if(null == protocolController) {
                 GameObject JLprotocolObj = Instantiate(jieLiProtocolObj);
-                QuadeTorJL_SYSAREN_Controller xySdkController = JLprotocolObj.GetComponent<QuadeTorJL_SYSAREN_Controller>();
+                Helicopter_SYSAREN_Controller xySdkController = JLprotocolObj.GetComponent<Helicopter_SYSAREN_Controller>();
                 xySdkController.leftJoystick = leftJoystick;
                 xySdkController.rightJoystick = rightJoystick;
                 xySdkController.recodingGroup = recodingGroup;
@@ -490,7 +490,7 @@ public class QuadeTorControlController : MonoBehaviour {
         HardwardType type = DetectHardware();
         // An unknown network leaves the current controller and device as they are; only the
         // warning dialog is requested.
-        if (HardwardType.Unknown == type) {
+        if (HardwardType.None == type) {
             if (!wifiDialogShown) {
                 ShowWifiWarnningDialog();
             }
@@ -534,8 +534,8 @@ public class QuadeTorControlController : MonoBehaviour {
             controlWrapper.alpha = 1;
             controlWrapper.gameObject.SetActive(true);
             showHideButton.GetComponentInChildren<Text>().text = "On";
-            if (protocolController is QuadeTorJL_SYSAREN_Controller) {
-                QuadeTorJL_SYSAREN_Controller controller = protocolController as QuadeTorJL_SYSAREN_Controller;
+            if (protocolController is Helicopter_SYSAREN_Controller) {
+                Helicopter_SYSAREN_Controller controller = protocolController as Helicopter_SYSAREN_Controller;
                 controller.pause = false;
             }
         } else {
@@ -544,8 +544,8 @@ public class QuadeTorControlController : MonoBehaviour {
             controlWrapper.gameObject.SetActive(false);
             hideCoroutine = StartCoroutine(ScheduleHideViews());
             showHideButton.GetComponentInChildren<Text>().text = "Off";
-            if (protocolController is QuadeTorJL_SYSAREN_Controller) {
-                QuadeTorJL_SYSAREN_Controller controller = protocolController as QuadeTorJL_SYSAREN_Controller;
+            if (protocolController is Helicopter_SYSAREN_Controller) {
+                Helicopter_SYSAREN_Controller controller = protocolController as Helicopter_SYSAREN_Controller;
                 controller.pause = true;
             }
         }

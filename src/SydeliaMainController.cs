@@ -1,5 +1,3 @@
-using VALLATRO;
-using NetWork;
 using UnityEngine;
 using UnityEngine.UI;
 

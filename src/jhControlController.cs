@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
+using JL;
 
 /// <summary>
 /// Control screen. It picks the JieLi or Realtek stack from the current Wi-Fi SSID, instantiates
@@ -394,7 +395,7 @@ public class jhControlController : MonoBehaviour
         if (focus)
         {
             DetectHardware();
-            if (App.hardware != HardwardType.UnKnown)
+            if (App.hardware != HardwardType.None)
             {
                 Connect(App.hardware);
             }
@@ -719,7 +720,7 @@ public class jhControlController : MonoBehaviour
 
         var currentHardware = DetectHardware();
 
-        if (currentHardware == HardwardType.UnKnown)
+        if (currentHardware == HardwardType.None)
         {
         }
         else if (currentHardware == HardwardType.JieLi)

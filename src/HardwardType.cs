@@ -1,0 +1,9 @@
+/// <summary>
+/// The drone's camera chip, told from the WiFi name.
+/// </summary>
+public enum HardwardType
+{
+    None,
+    JieLi,
+    Realtek
+}

@@ -1,0 +1,42 @@
+// Drives the start's scenes through the engine stand-in's host API, with the drone stand-in
+// running in this process on 127.0.0.1.
+using System;
+using System.IO;
+using Phone;
+using UnityEngine;
+
+public static class TestHost
+{
+    public static readonly string Root = Path.Combine(Path.GetTempPath(), "drone-tests-" + Environment.ProcessId);
+    static bool started;
+
+    // Loads a scene of the start on a fresh engine, the phone on the given WiFi.
+    public static void Load(string scene, string ssid = "", string screen = "ControlController")
+    {
+        if (!started)
+        {
+            started = true;
+            Environment.SetEnvironmentVariable("DRONE_HOST", "127.0.0.1");
+            Environment.SetEnvironmentVariable("PHONE_STORAGE", Path.Combine(Root, "phone"));
+            EngineHost.PersistentDataPath = Path.Combine(Root, "appdata");
+            Scenes.Register();
+            Drone.Start(Path.Combine(Root, "card"), false);
+        }
+        EngineHost.Reset();
+        Scenes.ControlScreen = screen;
+        PhoneNative.JoinWifi(ssid);
+        EngineHost.LoadScene(scene);
+        EngineHost.Step(0.1f);
+    }
+
+    public static GameObject Find(string name)
+    {
+        return EngineHost.Find(name, true);
+    }
+
+    public static void Click(string name)
+    {
+        EngineHost.Click(EngineHost.Find(name));
+        EngineHost.Step(0.1f);
+    }
+}
