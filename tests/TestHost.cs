@@ -16,7 +16,11 @@ public static class TestHost
         if (!started)
         {
             started = true;
-            Environment.SetEnvironmentVariable("DRONE_HOST", "127.0.0.1");
+            if (Environment.GetEnvironmentVariable("DRONE_HOST") == null)
+            {
+                Environment.SetEnvironmentVariable("DRONE_HOST", "127.0.0.1");
+                Drone.Host = "127.0.0.1";
+            }
             Environment.SetEnvironmentVariable("PHONE_STORAGE", Path.Combine(Root, "phone"));
             EngineHost.PersistentDataPath = Path.Combine(Root, "appdata");
             Scenes.Register();

@@ -1,11 +1,14 @@
 // Stand-in for the drone: one console program listening on 127.0.0.1 with the drone's links (the
 // JieLi command link with its card and live video, the data link, the TF card over FTP and the
-// Realtek HTTP endpoints). Started before the app (see README); tests start it in their process.
+// Realtek HTTP endpoints) on fixed ports of DRONE_HOST; the app's side uses ephemeral ports.
+// Started before the app (see README); tests start it in their process.
 using System;
 using System.IO;
 
 public static class Drone
 {
+    // The address it listens on: DRONE_HOST, or 127.0.0.1.
+    public static string Host = Environment.GetEnvironmentVariable("DRONE_HOST") ?? "127.0.0.1";
     // The drone's TF card.
     public static string CardFolder;
     // Started as held by another phone: the JieLi link refuses the app.
@@ -20,7 +23,7 @@ public static class Drone
         DataLink.Start();
         CardFtp.Start();
         RealtekHttp.Start();
-        Console.WriteLine("drone: listening on 127.0.0.1, card folder " + CardFolder);
+        Console.WriteLine("drone: listening on " + Host + ", card folder " + CardFolder);
     }
 
     public static int Main(string[] args)
