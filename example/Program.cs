@@ -33,14 +33,14 @@ public static class Program
         double last = 0, resumeAt = 0;
         while (!EngineHost.QuitRequested)
         {
-            string command;
-            if (clock.Elapsed.TotalSeconds >= resumeAt && commands.TryTake(out command))
-            {
-                resumeAt = clock.Elapsed.TotalSeconds + Run(command);
-            }
             double now = clock.Elapsed.TotalSeconds;
             EngineHost.Frame((float)Math.Min(now - last, 0.1));
             last = now;
+            string command;
+            if (now >= resumeAt && commands.TryTake(out command))
+            {
+                resumeAt = clock.Elapsed.TotalSeconds + Run(command);
+            }
             Thread.Sleep(15);
         }
         return 0;
