@@ -32,6 +32,9 @@ public static partial class Scenes
         Set(screen, "controlScene", EngineHost.ActiveScene);
         Set(screen, "background", UI("background", canvas, 1280, 720).transform);
         Fill(screen, canvas);
+        GameObject recording = (GameObject)screenType.GetField("recodingGroup").GetValue(screen);
+        recording.AddComponent<RecordGroup>();
+        Label("RecordTime", recording.transform, "00:00");
         Set(screen, "jieLiDeviceObj", DevicePrefab<JLRemoteDevice>("JLRemoteDevice"));
         Set(screen, "realtekDeviceObj", DevicePrefab<RealtekRemoteDevice>("RealtekRemoteDevice"));
         Set(screen, "jieLiRTViewObj", ViewPrefab<JLRTPlayControl>("JLRTView"));
