@@ -62,6 +62,7 @@ public static partial class Scenes
             jh.box2.m_OnValueChanged.AddListener(jh.OnRevValueChange);
             jh.box3.m_OnValueChanged.AddListener(jh.OnStaticHeightValueChange);
             jh.box4.m_OnValueChanged.AddListener(jh.OnOnOffValueChange);
+            jh.showHideButton.GetComponentInChildren<Text>().text = "On";
         }
         if (screen is ControlController)
         {

@@ -273,7 +273,7 @@ public class JLRemoteDevice : MonoBehaviour
     // Records the live frames into an MJPEG AVI in the media folder.
     public void StartNoCardRecord()
     {
-        recordFile = File.Create(Path.Combine(GetMediaPath(), DateTime.Now.ToString("yyyyMMdd_HHmmss") + ".avi"));
+        recordFile = File.Create(Path.Combine(GetMediaPath(), DateTime.Now.ToString("yyyyMMdd_HHmmss_fff") + ".avi"));
         recordFile.Write(new byte[AVI_HEADER], 0, AVI_HEADER);
         recordIndex = new MemoryStream();
         recordFrames = 0;

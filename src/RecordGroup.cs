@@ -15,6 +15,7 @@ public class RecordGroup : MonoBehaviour
     public void StartRecord()
     {
         counting = true;
+        Update();
     }
 
     public void StopRecord()
