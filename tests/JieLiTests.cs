@@ -8,7 +8,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-public class JieLiTests
+public class JieLiTests : IDisposable
 {
     static readonly string[] Screens = { "ControlController", "DortatraControlController", "KDControlController",
         "QuadeTorControlController", "jhControlController" };
@@ -60,6 +60,14 @@ public class JieLiTests
         Assert.True(Until(() => JLRemoteDevice.isVerified && View.IsRTStreamOpened && View.GetComponent<RawImage>().texture != null), screen);
     }
 
+    // Leaves the drone as started for the other tests.
+    public void Dispose()
+    {
+        Drone.HeldByOtherPhone = false;
+        Drone.Command("card online");
+        Drone.Command("hd on");
+    }
+
     [Fact]
     public void ConnectBuildsOnceReportsAcceptanceHeldDeviceQuitsLostLinkReconnects()
     {
@@ -90,7 +98,6 @@ public class JieLiTests
         Assert.True(Until(() => PhoneNative.AnswerDialog(0)));
         Assert.True(EngineHost.QuitRequested);
         Assert.False(JLRemoteDevice.isVerified);
-        Drone.HeldByOtherPhone = false;
     }
 
     [Fact]
@@ -240,7 +247,6 @@ public class JieLiTests
         TestHost.Click("sizeModeButton");
         Assert.True(Until(() => !TestHost.Find("sizeModeButton").activeSelf));
         Assert.Equal(17, Device.frameRate);
-        Drone.Command("hd on");
     }
 
     [Fact]
