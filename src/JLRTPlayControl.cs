@@ -153,11 +153,16 @@ public class JLRTPlayControl : MonoBehaviour
     void Update()
     {
         byte[] frame, newest = null;
+        JLRemoteDevice device = JLRemoteDevice.GetInstance();
         while (frames.TryDequeue(out frame))
         {
             newest = frame;
             fpsFrames++;
-            JLRemoteDevice.GetInstance().OnFrame(frame);
+            // Frames still in flight when the device was destroyed are only shown.
+            if (device != null)
+            {
+                device.OnFrame(frame);
+            }
         }
         if (newest != null)
         {
