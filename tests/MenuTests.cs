@@ -47,10 +47,15 @@ public class MenuTests
     }
 
     [Fact]
-    public void QuitAndEscapeQuit()
+    public void QuitClosesTheDeviceLinkAndEscapeQuits()
     {
-        TestHost.Load("VALLATROMainScene", "home");
+        TestHost.Load("Control", "YD-1234");
+        EngineHost.Step(1);
+        Assert.True(JLRemoteDevice.GetInstance().isConnected);
+        EngineHost.LoadScene("VALLATROMainScene");
+        EngineHost.Step(0.1f);
         TestHost.Click("QuitButton");
+        Assert.False(JLRemoteDevice.GetInstance().isConnected);
         Assert.True(EngineHost.QuitRequested);
         TestHost.Load("VALLATROMainScene", "home");
         EngineHost.PressKey(KeyCode.Escape);
