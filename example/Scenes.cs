@@ -16,6 +16,9 @@ public static partial class Scenes
         EngineHost.RegisterScene("jhSettings", JhSettings);
         EngineHost.RegisterScene("Control", Control);
         EngineHost.RegisterScene("VALLATROControl", Control);
+        EngineHost.RegisterScene("MediaBrowser", MediaBrowser);
+        EngineHost.RegisterScene("jhMediaBrowser", MediaBrowser);
+        EngineHost.RegisterScene("jhMediaBrowser1", MediaBrowser);
     }
 
     static readonly Color Selected = new Color(1, 0.5f, 0), Normal = Color.white;
