@@ -5,6 +5,8 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Net.Sockets;
+using System.Threading;
 
 public static class CardFtp
 {
@@ -32,5 +34,12 @@ public static class CardFtp
         {
             try { server.Kill(); } catch (InvalidOperationException) { }
         };
+        // Ready once it takes a connection (the server starts in about a second).
+        for (int i = 0; i < 100; i++)
+        {
+            try { using (new TcpClient(Drone.Host, Port)) return; }
+            catch (SocketException) { Thread.Sleep(50); }
+        }
+        Console.WriteLine("drone: the FTP server did not start (is python3-pyftpdlib installed?)");
     }
 }
