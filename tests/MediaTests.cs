@@ -152,4 +152,91 @@ public class MediaTests
         TestHost.Click("A.jpg");
         Assert.NotNull(TestHost.Find("ImagePreview(Clone)"));
     }
+
+    static readonly string Card = Path.Combine(TestHost.Root, "card", "DCIMA");
+
+    static void Until(System.Func<bool> done)
+    {
+        for (int i = 0; i < 100 && !done(); i++)
+        {
+            EngineHost.Step(0.05f);
+            System.Threading.Thread.Sleep(20);
+        }
+        Assert.True(done());
+    }
+
+    // From the start: the control screen joins the JieLi drone, whose card is in that state, and
+    // opens the media browser.
+    static void OpenFromControl(string card, params string[] cardFiles)
+    {
+        Fill();
+        if (Directory.Exists(Card)) Directory.Delete(Card, true);
+        Directory.CreateDirectory(Card);
+        foreach (string name in cardFiles) File.WriteAllBytes(Path.Combine(Card, name), Jpeg(1920, 1080));
+        Drone.Command("card " + card);
+        TestHost.Load("Control", "YD-1234");
+        Until(() => JLRemoteDevice.GetInstance() != null && JLRemoteDevice.GetInstance().sdCardState != "");
+        TestHost.Click("MediaButton");
+    }
+
+    [Fact]
+    public void CardPhotosAreFetchedUnderTheHudAndDownloadedOnce()
+    {
+        OpenFromControl("online", "PIC1.JPG", "PIC2.JPG", "VID1.AVI");
+        EngineHost.Click(TestHost.Find("TFCardImageButton"));
+        Assert.Equal("Fetching the SD card's files...", TestHost.Find("HUD(Clone)").GetComponentInChildren<Text>().text);
+        Until(() => List().Names.Length == 2);
+        Assert.Null(TestHost.Find("HUD(Clone)"));
+        Assert.False(TestHost.Find("ExportButton").activeSelf);
+        Assert.Equal(File.ReadAllBytes(Path.Combine(Card, "PIC1.JPG")), File.ReadAllBytes(Path.Combine(Media, "PIC1.JPG")));
+        EngineHost.Step(0.2f);
+        Assert.Equal(1080, List().Texture("PIC2.JPG").height);
+
+        TestHost.Click("ListBackButton");
+        File.WriteAllBytes(Path.Combine(Card, "PIC1.JPG"), Jpeg(640, 480));
+        File.WriteAllBytes(Path.Combine(Card, "PIC3.JPG"), Jpeg(640, 480));
+        TestHost.Click("TFCardImageButton");
+        Until(() => List().Names.Length == 3);
+        Assert.Equal(Jpeg(1920, 1080), File.ReadAllBytes(Path.Combine(Media, "PIC1.JPG")));
+        Assert.Equal(Jpeg(640, 480), File.ReadAllBytes(Path.Combine(Media, "PIC3.JPG")));
+    }
+
+    [Fact]
+    public void CardVideosGetTheirFirstFrameAsThumbnail()
+    {
+        OpenFromControl("online", "PIC1.JPG");
+        File.WriteAllBytes(Path.Combine(Card, "VID1.AVI"), Jpeg(320, 240, "RIFF....AVI LIST00dc", new string('x', 100000)));
+        File.WriteAllBytes(Path.Combine(Card, "VID2.AVI"), System.Text.Encoding.ASCII.GetBytes("RIFF....AVI LIST"));
+        TestHost.Click("TFCardVideoButton");
+        Until(() => List().Names.Length == 2);
+        EngineHost.Step(0.2f);
+        Assert.Equal(Jpeg(320, 240), File.ReadAllBytes(Path.Combine(Media, "preview", "VID1.AVI.jpg")));
+        Assert.False(File.Exists(Path.Combine(Media, "preview", "VID2.AVI.jpg")));
+        Assert.Equal(240, List().Texture("VID1.AVI").height);
+        Assert.Empty(Directory.GetFiles(Media));
+    }
+
+    [Fact]
+    public void CardOfflineShowsOnlyTheToast()
+    {
+        OpenFromControl("offline", "PIC1.JPG");
+        Assert.False(TestHost.Find("TFCardImageWrapper").activeSelf);
+        TestHost.Find("HDMediaBrowser").GetComponent<HDMediaBrowserController>().ShowTFCardImageList();
+        Drone.Command("card online");
+        Assert.Equal("The SD card is not online", TestHost.Find("Toast(Clone)").GetComponentInChildren<Text>().text);
+        Assert.Null(TestHost.Find("HUD(Clone)"));
+        EngineHost.Step(0.5f);
+        Assert.Empty(List().Names);
+    }
+
+    [Fact]
+    public void CardWrappersFollowTheCardState()
+    {
+        OpenFromControl("online");
+        Assert.True(TestHost.Find("TFCardVideoWrapper").activeSelf);
+        Drone.Command("card offline");
+        Until(() => !TestHost.Find("TFCardVideoWrapper").activeSelf && !TestHost.Find("TFCardImageWrapper").activeSelf);
+        Drone.Command("card online");
+        Until(() => TestHost.Find("TFCardVideoWrapper").activeSelf && TestHost.Find("TFCardImageWrapper").activeSelf);
+    }
 }
