@@ -10,7 +10,7 @@ public static class TestHost
     public static readonly string Root = Path.Combine(Path.GetTempPath(), "drone-tests-" + Environment.ProcessId);
     static bool started;
 
-    // Loads a scene of the start on a fresh engine, the phone on the given WiFi.
+    // Loads a scene of the start on a fresh engine, in English, the phone on the given WiFi.
     public static void Load(string scene, string ssid = "", string screen = "ControlController")
     {
         if (!started)
@@ -27,6 +27,7 @@ public static class TestHost
             Drone.Start(Path.Combine(Root, "card"), false);
         }
         EngineHost.Reset();
+        I18n.Instance.CurrentLocale = I18n.EN_US;
         Scenes.ControlScreen = screen;
         PhoneNative.JoinWifi(ssid);
         EngineHost.LoadScene(scene);
