@@ -411,9 +411,6 @@ public class Helicopter_SYSAREN_Controller : ProtocolController
             StaticHeightMode = false;
         }
 
-        // Altitude hold always ends up on after Start, whatever the saved state or isStaticHeight.
-        StaticHeightMode = true;
-
         // Right Hand Mode
         if (uiState.rightHandMode)
         {
@@ -792,7 +789,7 @@ public class Helicopter_SYSAREN_Controller : ProtocolController
         }
 
         // Throttle has no trim and no speed scaling. Stick -1 gives 0 and centre gives 128.
-        protocol.THR = (byte)((leftJoystick.Vertical() + 1) / 2f * 256);//最大255
+        protocol.THR = (byte)Mathf.Clamp((int)((leftJoystick.Vertical() + 1) / 2f * 256), 0, 255);//最大255
         // Rudder uses the full 0..256 span regardless of speed level, then gets the same trim, ±1
         // and clamp as AIL.
         int RUDD = (int)((leftJoystick.Horizontal() + 1) / 2 * 256);//最大255

@@ -660,9 +660,8 @@ public class JL_SYSAREN_Controller : ProtocolController
             protocol.AIL = (byte)x;
             protocol.ELE = (byte)y;
         }
-        // Throttle has no trim and no clamp. Full up gives 256, which wraps to 0 when cast to
-        // byte.
-        protocol.THR = (byte)((leftJoystick.Vertical() + 1) / 2 * 256f);
+        // Throttle has no trim. Full up gives 256, clamped to 255 as the other axes are.
+        protocol.THR = (byte)Mathf.Clamp((int)((leftJoystick.Vertical() + 1) / 2 * 256f), 0, 255);
         // Rudder uses the full 0..256 range, independent of speedIndex, and then gets the same
         // trim, nudge and clamp as the right stick.
         int rudd = (int)((leftJoystick.Horizontal() + 1) / 2 * 256);
@@ -982,10 +981,9 @@ public class JL_SYSAREN_Controller : ProtocolController
             protocol.isON = true;
             yield return new WaitForSeconds(0.1f);
         }
-        // Afterwards restores the paused state. isON is set to pause here, whereas FixedUpdate
-        // uses !pause.
+        // Afterwards restores the paused state; isON is !pause, as FixedUpdate sends it.
         dataClient.pause = pause;
-        protocol.isON = pause;
+        protocol.isON = !pause;
 
 
     }
