@@ -14,12 +14,8 @@ public static partial class Scenes
         new[] { "MediaButton", "OpenMediaBrowserScene" },
         new[] { "SettingButton", "OpenSetting" },
         new[] { "SimulatorButton", "OpenSimulatorScene" },
-        new[] { "SetButton", "OnSetButtonTouch" },
         new[] { "HideLeftSideButton", "OnHideLeftSideTouch" },
         new[] { "ShowLeftSideButton", "OnShowLeftSideTouch" },
-        new[] { "VoiceStopButton", "OnVoiceStopTouch" },
-        new[] { "VoiceStartButton", "OnVoiceStartTouch" },
-        new[] { "VRCloseButton", "OnVRCloseTouch" },
     };
 
     static void Control()
@@ -32,6 +28,7 @@ public static partial class Scenes
         Set(screen, "controlScene", EngineHost.ActiveScene);
         Set(screen, "background", UI("background", canvas, 1280, 720).transform);
         Fill(screen, canvas);
+        ((Image)screenType.GetField("littleDrone").GetValue(screen)).gameObject.AddComponent<MoveOnPath>();
         Set(screen, "jieLiDeviceObj", DevicePrefab<JLRemoteDevice>("JLRemoteDevice"));
         Set(screen, "realtekDeviceObj", DevicePrefab<RealtekRemoteDevice>("RealtekRemoteDevice"));
         Set(screen, "jieLiRTViewObj", ViewPrefab<JLRTPlayControl>("JLRTView"));
@@ -54,11 +51,30 @@ public static partial class Scenes
         }
         if (screen is jhControlController)
         {
+            // The screen joins the check boxes itself (OnEnable); the scene joins their buttons
+            // and the screen's own buttons, and keeps the boxes in the closed settings view.
             jhControlController jh = (jhControlController)screen;
-            jh.box1.m_OnValueChanged.AddListener(jh.OnHandModelValueChange);
-            jh.box2.m_OnValueChanged.AddListener(jh.OnRevValueChange);
-            jh.box3.m_OnValueChanged.AddListener(jh.OnStaticHeightValueChange);
-            jh.box4.m_OnValueChanged.AddListener(jh.OnOnOffValueChange);
+            foreach (checkBox box in new[] { jh.box1, jh.box2, jh.box3, jh.box4 })
+            {
+                box.transform.SetParent(jh.setView.transform, false);
+                box.leftBtn.onClick.AddListener(box.OnLeftTouch);
+                box.rightBtn.onClick.AddListener(box.OnRightTouch);
+                box.leftText.text = "On";
+                box.rightText.text = "Off";
+            }
+            Button("SetViewBackground", jh.setView.transform, jh.OnSetViewBackgroundTouch);
+            jh.setView.gameObject.SetActive(false);
+            jh.setBtn.onClick.AddListener(jh.OnSetButtonTouch);
+            jh.leftBtn.onClick.AddListener(jh.OnShowLeftSideTouch);
+            jh.rightBtn.onClick.AddListener(jh.OnShowLeftSideTouch);
+            jh.voiceButton.onClick.AddListener(jh.OnVoiceStartTouch);
+            jh.voiceStopButton.onClick.AddListener(jh.OnVoiceStopTouch);
+            jh.vrButton.onClick.AddListener(jh.OnVRButtonTouch);
+            jh.VRCloseButton.onClick.AddListener(jh.OnVRCloseTouch);
+            foreach (Button hidden in new[] { jh.leftBtn, jh.rightBtn, jh.voiceStopButton, jh.VRCloseButton })
+            {
+                hidden.gameObject.SetActive(false);
+            }
         }
         if (screen is ControlController)
         {
