@@ -123,6 +123,8 @@ public static partial class Scenes
         Component controller = prefab.AddComponent(type);
         Fill(controller, prefab.transform, true);
         Set(controller, "toastPrefab", ToastPrefab());
+        Set(controller, "leftJoystickPostion", new Vector2(-440, -160));
+        Set(controller, "rightJoystickPostion", new Vector3(440, -160, 0));
         return prefab;
     }
 }

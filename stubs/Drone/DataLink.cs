@@ -1,7 +1,8 @@
 // Part of the drone stand-in (see Program.cs): stands in for the drone's data link, UDP on
 // Drone.Host port 6666. It prints every SYSAREN control packet it gets, decoded, keeps them for
-// tests, and on the typed line `status FLAGS CMD` (numbers, 0x.. for hex) sends the last sender a
-// status frame: 0x66, FLAGS, CMD, and a sequence byte that counts up from 1, one per frame.
+// tests, and on the typed line `status FLAGS CMD [SEQ]` (numbers, 0x.. for hex) sends the last
+// sender a status frame: 0x66, FLAGS, CMD and SEQ, by default a sequence byte that counts up from 1,
+// one per frame (a given SEQ repeats a frame).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -80,7 +81,7 @@ public static class DataLink
     }
 
     // Sends a status frame to the app that sent the last packet; false when none has.
-    public static bool Status(byte flags, byte command)
+    public static bool Status(byte flags, byte command, int seq = -1)
     {
         IPEndPoint to;
         byte[] frame;
@@ -91,7 +92,7 @@ public static class DataLink
             {
                 return false;
             }
-            frame = new byte[] { 0x66, flags, command, ++sequence };
+            frame = new byte[] { 0x66, flags, command, seq < 0 ? ++sequence : (byte)seq };
         }
         socket.Send(frame, frame.Length, to);
         Console.WriteLine("drone: status " + BitConverter.ToString(frame).Replace('-', ' '));
@@ -105,10 +106,11 @@ public static class DataLink
         {
             return false;
         }
-        byte flags, command;
-        if (words.Length != 3 || !Number(words[1], out flags) || !Number(words[2], out command) || !Status(flags, command))
+        byte flags, command, seq = 0;
+        if (words.Length < 3 || words.Length > 4 || !Number(words[1], out flags) || !Number(words[2], out command)
+            || (words.Length == 4 && !Number(words[3], out seq)) || !Status(flags, command, words.Length == 4 ? seq : -1))
         {
-            Console.WriteLine("drone: status FLAGS CMD, once the app has sent a packet");
+            Console.WriteLine("drone: status FLAGS CMD [SEQ], once the app has sent a packet");
         }
         return true;
     }

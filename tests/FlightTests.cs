@@ -1,0 +1,361 @@
+// The flight jobs on the five control screens, read off the control packets the drone stand-in
+// gets (DataLink.Packets) and off the screen.
+using System;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class FlightTests : IDisposable
+{
+    const int AIL = 1, ELE = 2, THR = 3, RUDD = 4, FLAG = 5, CLOUDROT = 6, ISON = 7;
+    const int TAKE_OFF = 1, LAND = 2, STOP = 4, TURN_OUT = 8, NO_HEAD = 16, RETURN_BACK = 32, TURN_OUT2 = 64, CORRECTION = 128;
+    const string Sydelia = "DortatraControlController", Jh = "jhControlController";
+
+    public static TheoryData<string> Screens = new TheoryData<string> { "ControlController", Sydelia, "KDControlController", "QuadeTorControlController", Jh };
+
+    // The screens whose controller has the gimbal bar (JL and Sydelia).
+    static bool Gimbal(string screen)
+    {
+        return screen != "QuadeTorControlController" && screen != Jh;
+    }
+
+    public void Dispose()
+    {
+        PlayerPrefs.DeleteAll();
+        App.isFYDNoControlDevice = false;
+        SetStatic(typeof(FYDUIState), "instance", new FYDUIState());
+        SYSAREN_Protocol.Instance.FLAG = 0;
+        SYSAREN_Protocol.Instance.isON = false;
+        foreach (Type t in new[] { typeof(JL_SYSAREN_Controller), typeof(Sydelia_SYSAREN_Controller), typeof(Helicopter_SYSAREN_Controller) })
+        {
+            SetStatic(t, "g_ISCLOUD", false);
+            SetStatic(t, "g_ISREC", false);
+        }
+    }
+
+    static void SetStatic(Type type, string name, object value)
+    {
+        FieldInfo f = type.GetField(name, BindingFlags.NonPublic | BindingFlags.Static);
+        if (f != null)
+        {
+            f.SetValue(null, value);
+        }
+    }
+
+    // Starts a screen with nothing saved, or (again) with what the last run saved, and waits for
+    // its packets past JL's start-up burst.
+    void Start(string screen, bool again = false)
+    {
+        EngineHost.PersistentDataPath = Path.Combine(TestHost.Root, "appdata");
+        if (again)
+        {
+            SetStatic(typeof(FYDUIState), "instance", null);
+        }
+        else
+        {
+            Dispose();
+        }
+        int n = Count;
+        TestHost.Load("Control", "YD-1234", screen);
+        for (int i = 0; i < 200 && Count == n; i++)
+        {
+            Run(0.05f);
+        }
+        Run(1.1f);
+    }
+
+    // Runs the engine, leaving the links' threads time to answer.
+    static void Run(float seconds)
+    {
+        for (float t = 0; t < seconds - 1e-4f; t += 0.05f)
+        {
+            EngineHost.Step(0.05f);
+            Thread.Sleep(5);
+        }
+    }
+
+    static int Count
+    {
+        get { lock (DataLink.Packets) return DataLink.Packets.Count; }
+    }
+
+    // The last packet the drone got, once the engine has run this long and the link is quiet.
+    static byte[] Packet(float seconds = 0.1f)
+    {
+        Run(seconds);
+        int n;
+        do
+        {
+            n = Count;
+            Thread.Sleep(30);
+        } while (Count != n);
+        return DataLink.Last;
+    }
+
+    // Hidden controls send nothing; Sydelia's controller keeps sending, saying off.
+    static void AssertStopped(string screen)
+    {
+        Packet();
+        int n = Count;
+        byte[] p = Packet(0.3f);
+        if (screen == Sydelia)
+        {
+            Assert.Equal(0, p[ISON]);
+        }
+        else
+        {
+            Assert.Equal(n, Count);
+        }
+    }
+
+    static void Stick(string name, float x, float y)
+    {
+        Program.Stick(TestHost.Find(name), x, y);
+    }
+
+    static Seekbar Bar(string name)
+    {
+        return TestHost.Find(name).GetComponent<Seekbar>();
+    }
+
+    static bool Shown(string name)
+    {
+        return EngineHost.Find(name) != null;
+    }
+
+    static float Alpha(string name)
+    {
+        return TestHost.Find(name).GetComponent<CanvasGroup>().alpha;
+    }
+
+    static void Feedback(byte flags, byte command, int seq = -1)
+    {
+        Assert.True(DataLink.Status(flags, command, seq));
+        Thread.Sleep(50);
+        Run(0.1f);
+    }
+
+    [Theory, MemberData(nameof(Screens))]
+    public void Fly(string screen)
+    {
+        Start(screen);
+        byte[] p = Packet();
+        Assert.Equal(new byte[] { 128, 128, 0, 128 }, new[] { p[AIL], p[ELE], p[THR], p[RUDD] });
+        if (!screen.StartsWith("Q") && screen != Jh)
+        {
+            Assert.Equal(1, p[ISON]);
+        }
+        Stick("rightJoystick", 1, 0);
+        Stick("leftJoystick", 0, 1);
+        p = Packet();
+        Assert.Equal(255, p[AIL]);
+        Assert.Equal(255, p[THR]);
+        Program.Release(TestHost.Find("rightJoystick"));
+        TestHost.Click("speedButton");
+        Stick("rightJoystick", 1, 0);
+        Assert.Equal(167, Packet()[AIL]);
+        Program.Release(TestHost.Find("rightJoystick"));
+        Bar("AILSeekbar").AddSeek();
+        Bar("ELESeekbar").ReduceSeek();
+        Bar("RUDDSeekbar").AddSeek();
+        p = Packet();
+        Assert.Equal(new byte[] { 133, 123, 133 }, new[] { p[AIL], p[ELE], p[RUDD] });
+        if (Gimbal(screen))
+        {
+            for (int i = 0; i < 12; i++)
+            {
+                Bar("CloudSeekbar").AddSeek();
+            }
+            Assert.Equal(100, Packet()[CLOUDROT]);
+        }
+        TestHost.Click("showHideButton");
+        AssertStopped(screen);
+    }
+
+    [Theory, MemberData(nameof(Screens))]
+    public void FlightCommands(string screen)
+    {
+        Start(screen);
+        TestHost.Click("staticHeightButton");
+        TestHost.Click("takeOffButton");
+        TestHost.Click("landButton");
+        TestHost.Click("stopButton");
+        Assert.Equal(TAKE_OFF | LAND | STOP, Packet()[FLAG]);
+        Assert.Equal(0, Packet(1)[FLAG]);
+
+        TestHost.Click("speedButton");
+        TestHost.Click("turnOutButton");
+        Stick("rightJoystick", 1, 0);
+        byte[] p = Packet();
+        Assert.Equal(255, p[AIL]);
+        Assert.Equal(TURN_OUT | TURN_OUT2, p[FLAG]);
+        p = Packet(0.3f);
+        Assert.Equal(167, p[AIL]);
+        Assert.Equal(0, p[FLAG]);
+        Program.Release(TestHost.Find("rightJoystick"));
+        TestHost.Click("turnOutButton");
+        Run(4.1f);
+        Stick("rightJoystick", 1, 0);
+        p = Packet();
+        Assert.Equal(167, p[AIL]);
+        Assert.Equal(0, p[FLAG]);
+
+        TestHost.Click("gyroscopeButton");
+        Assert.Equal(CORRECTION, Packet()[FLAG]);
+        TestHost.Click("noHeadButton");
+        TestHost.Click("returnButton");
+        // Sydelia's controller has no one-key return.
+        Assert.Equal(screen == Sydelia ? NO_HEAD : NO_HEAD | RETURN_BACK, Packet(1.5f)[FLAG]);
+    }
+
+    [Theory, MemberData(nameof(Screens))]
+    public void Modes(string screen)
+    {
+        Start(screen);
+        Assert.False(Shown("takeOffButton"));
+        TestHost.Click("staticHeightButton");
+        Assert.True(Shown("takeOffButton") && Shown("landButton") && Shown("stopButton"));
+        Assert.Equal(128, Packet()[THR]);
+        TestHost.Click("gravityButton");
+        EngineHost.Acceleration = new Vector3(0.5f, 0, -1);
+        Assert.Equal(193, Packet()[AIL]);
+        TestHost.Click("speedButton");
+        Bar("AILSeekbar").AddSeek();
+
+        Start(screen, true);
+        Assert.Equal("30%", TestHost.Find("speedButton").GetComponentInChildren<Text>().text);
+        Assert.True(Shown("takeOffButton"));
+        EngineHost.Acceleration = new Vector3(0.5f, 0, -1);
+        Assert.Equal(152, Packet()[AIL]);
+        TestHost.Click("staticHeightButton");
+        Assert.False(Shown("takeOffButton"));
+        Assert.Equal(0, Packet()[THR]);
+    }
+
+    [Theory, MemberData(nameof(Screens))]
+    public void ControlsOnScreen(string screen)
+    {
+        Start(screen);
+        TestHost.Click("moreButton");
+        Assert.True(Shown("moreMenuGroup"));
+        // QuadeTor's More menu leaves the ELE bar.
+        Assert.Equal(screen.StartsWith("Q"), Shown("ELESeekbar"));
+        TestHost.Click("moreButton");
+        Assert.False(Shown("moreMenuGroup"));
+        Assert.True(Shown("ELESeekbar"));
+
+        TestHost.Click("showHideButton");
+        Assert.False(Shown("controlWrapper"));
+        EngineHost.Step(4.8f);
+        Assert.Equal(1, Alpha("topBarGroup"));
+        EngineHost.Step(0.3f);
+        Assert.Equal(0, Alpha("topBarGroup"));
+        if (screen != Jh)
+        {
+            Program.Call(TestHost.Find(screen), "OnTouchedMain", null);
+            Assert.Equal(1, Alpha("topBarGroup"));
+        }
+
+        Start(screen, true);
+        AssertStopped(screen);
+        if (screen != Jh)
+        {
+            Assert.False(Shown("controlWrapper"));
+            TestHost.Click("showHideButton");
+            Assert.True(Shown("controlWrapper"));
+            Assert.Equal(0, PlayerPrefs.GetInt("hide_control"));
+        }
+    }
+
+    [Fact]
+    public void NoControlLayout()
+    {
+        Dispose();
+        App.isFYDNoControlDevice = true;
+        TestHost.Load("Control", "YD-1234");
+        foreach (string name in new[] { "controlWrapper", "speedButton", "staticHeightButton", "gravityButton", "showHideButton", "moreButton", "simulatorButton" })
+        {
+            Assert.False(Shown(name));
+        }
+    }
+
+    [Theory, MemberData(nameof(Screens))]
+    public void DroneFeedback(string screen)
+    {
+        Start(screen);
+        Feedback(0x01, 0);
+        if (Gimbal(screen))
+        {
+            TestHost.Click("CloduButton");
+            Assert.True(Shown("CloudSeekbar"));
+            Assert.False(Shown("CenterGroup"));
+            Feedback(0x01, 3, 200);
+            Feedback(0x01, 3, 200);
+            Assert.Equal(55, Packet()[CLOUDROT]);
+            Feedback(0x01, 4);
+            Assert.Equal(50, Packet()[CLOUDROT]);
+        }
+
+        string card = Path.Combine(TestHost.Root, "card");
+        int photos = Directory.GetFiles(card, "*", SearchOption.AllDirectories).Length;
+        Feedback(0x01, 1);
+        Run(0.5f);
+        Assert.Equal(photos + 1, Directory.GetFiles(card, "*", SearchOption.AllDirectories).Length);
+        Feedback(0x01, 2);
+        Run(0.5f);
+        Assert.True(Shown("recodingGroup"));
+        Feedback(0x01, 2);
+        Run(0.5f);
+        Assert.False(Shown("recodingGroup"));
+
+        TestHost.Click("showHideButton");
+        Packet();
+        int n = Count;
+        byte[] p = Packet(0.3f);
+        Assert.True(Count > n);
+        Assert.Equal(0, p[ISON]);
+    }
+
+    [Fact]
+    public void JhExtras()
+    {
+        Start(Jh);
+        TestHost.Click("setBtn");
+        Assert.True(Shown("setView"));
+        TestHost.Click("SetViewBackground");
+        Assert.False(Shown("setView"));
+
+        TestHost.Click("HideLeftSideButton");
+        Assert.Equal(0, Alpha("topBarGroup"));
+        TestHost.Click("leftBtn");
+        Assert.Equal(1, Alpha("topBarGroup"));
+        Assert.False(Shown("leftBtn"));
+
+        TestHost.Click("setBtn");
+        TestHost.Click("box1/leftBtn");
+        Assert.Equal(new Vector2(440, -160), TestHost.Find("gasJoystickGroup").GetComponent<RectTransform>().anchoredPosition);
+        TestHost.Click("box2/leftBtn");
+        Assert.True(TestHost.Find("JLRTView(Clone)").GetComponent<JLRTPlayControl>().reverse);
+        TestHost.Click("box3/leftBtn");
+        Assert.True(Shown("takeOffButton"));
+        Assert.Equal(128, Packet()[THR]);
+        TestHost.Click("box4/rightBtn");
+        Assert.Equal(0, Alpha("controlWrapper"));
+        Assert.False(Shown("setView"));
+
+        TestHost.Click("voiceButton");
+        Assert.True(Shown("voiceStopButton"));
+        TestHost.Click("voiceStopButton");
+        Assert.False(Shown("voiceStopButton"));
+        Assert.False(PocketSphinx.Instance.isRecognizing);
+
+        TestHost.Click("vrButton");
+        Assert.True(Shown("VRCloseButton"));
+        TestHost.Click("VRCloseButton");
+        Assert.False(Shown("VRCloseButton"));
+        Assert.Equal(1, Alpha("topBarGroup"));
+    }
+}
