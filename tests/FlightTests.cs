@@ -82,17 +82,28 @@ public class FlightTests : IDisposable
         get { lock (DataLink.Packets) return DataLink.Packets.Count; }
     }
 
-    // The last packet the drone got, once the engine has run this long and the link is quiet.
+    // The last packet the drone got once the engine has run this long: the one the controller
+    // holds, when it has reached the drone within a second.
     static byte[] Packet(float seconds = 0.1f)
     {
         Run(seconds);
-        int n;
-        do
+        byte[] held = SYSAREN_Protocol.Instance.data;
+        for (int i = 0; i < 50 && !held.AsSpan().SequenceEqual(DataLink.Last); i++)
         {
-            n = Count;
-            Thread.Sleep(30);
-        } while (Count != n);
+            Thread.Sleep(20);
+        }
         return DataLink.Last;
+    }
+
+    // Runs the engine until done, for three seconds at most.
+    static void Until(Func<bool> done)
+    {
+        var clock = System.Diagnostics.Stopwatch.StartNew();
+        while (!done() && clock.ElapsedMilliseconds < 3000)
+        {
+            Run(0.05f);
+        }
+        Assert.True(done());
     }
 
     // Hidden controls send nothing; Sydelia's controller keeps sending, saying off.
@@ -134,8 +145,16 @@ public class FlightTests : IDisposable
     static void Feedback(byte flags, byte command, int seq = -1)
     {
         Assert.True(DataLink.Status(flags, command, seq));
-        Thread.Sleep(50);
-        Run(0.1f);
+    }
+
+    static bool CardRecording()
+    {
+        return JLRemoteDevice.GetInstance().sdCardRecordState == JLCommon.ARGS_IN_RECORDING;
+    }
+
+    static int CardFiles()
+    {
+        return Directory.GetFiles(Path.Combine(TestHost.Root, "card"), "*", SearchOption.AllDirectories).Length;
     }
 
     [Theory, MemberData(nameof(Screens))]
@@ -289,27 +308,25 @@ public class FlightTests : IDisposable
         Feedback(0x01, 0);
         if (Gimbal(screen))
         {
+            Until(() => Shown("CloduButton"));
             TestHost.Click("CloduButton");
             Assert.True(Shown("CloudSeekbar"));
             Assert.False(Shown("CenterGroup"));
             Feedback(0x01, 3, 200);
             Feedback(0x01, 3, 200);
-            Assert.Equal(55, Packet()[CLOUDROT]);
+            Until(() => Packet()[CLOUDROT] == 55);
+            // Down once: back to 50 only if the repeated frame moved the gimbal once.
             Feedback(0x01, 4);
-            Assert.Equal(50, Packet()[CLOUDROT]);
+            Until(() => Packet()[CLOUDROT] == 50);
         }
 
-        string card = Path.Combine(TestHost.Root, "card");
-        int photos = Directory.GetFiles(card, "*", SearchOption.AllDirectories).Length;
+        int files = CardFiles();
         Feedback(0x01, 1);
-        Run(0.5f);
-        Assert.Equal(photos + 1, Directory.GetFiles(card, "*", SearchOption.AllDirectories).Length);
+        Until(() => CardFiles() == files + 1);
         Feedback(0x01, 2);
-        Run(0.5f);
-        Assert.True(Shown("recodingGroup"));
+        Until(() => Shown("recodingGroup") && CardRecording());
         Feedback(0x01, 2);
-        Run(0.5f);
-        Assert.False(Shown("recodingGroup"));
+        Until(() => !Shown("recodingGroup") && !CardRecording());
 
         TestHost.Click("showHideButton");
         Packet();
