@@ -58,6 +58,8 @@ public class ProtocolController : MonoBehaviour
     public bool vrMode;
     protected bool drawingMode;
 
+    // The button methods are hooks: each controller does the work and calls the base first, which
+    // has nothing to add.
     public virtual void TakeOff() { }
     public virtual void Land() { }
     public virtual void TurnOut() { }

@@ -25,7 +25,8 @@ public class SYSAREN_Protocol
     public byte RUDD = 0x80;
     public byte FLAG = 0;
     public int CLOUDROT = 0;
-    public bool isON = false;
+    // On until a controller says the controls are paused (the gimbal-less one never does).
+    public bool isON = true;
     public byte END = 0x99;
 
     public byte[] data

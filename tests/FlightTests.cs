@@ -28,7 +28,7 @@ public class FlightTests : IDisposable
         App.isFYDNoControlDevice = false;
         SetStatic(typeof(FYDUIState), "instance", new FYDUIState());
         SYSAREN_Protocol.Instance.FLAG = 0;
-        SYSAREN_Protocol.Instance.isON = false;
+        SYSAREN_Protocol.Instance.isON = true;
         foreach (Type t in new[] { typeof(JL_SYSAREN_Controller), typeof(Sydelia_SYSAREN_Controller), typeof(Helicopter_SYSAREN_Controller) })
         {
             SetStatic(t, "g_ISCLOUD", false);
@@ -162,11 +162,7 @@ public class FlightTests : IDisposable
     {
         Start(screen);
         byte[] p = Packet();
-        Assert.Equal(new byte[] { 128, 128, 0, 128 }, new[] { p[AIL], p[ELE], p[THR], p[RUDD] });
-        if (!screen.StartsWith("Q") && screen != Jh)
-        {
-            Assert.Equal(1, p[ISON]);
-        }
+        Assert.Equal(new byte[] { 128, 128, 0, 128, 1 }, new[] { p[AIL], p[ELE], p[THR], p[RUDD], p[ISON] });
         Stick("rightJoystick", 1, 0);
         Stick("leftJoystick", 0, 1);
         p = Packet();
