@@ -32,6 +32,9 @@ public static partial class Scenes
         Set(screen, "controlScene", EngineHost.ActiveScene);
         Set(screen, "background", UI("background", canvas, 1280, 720).transform);
         Fill(screen, canvas);
+        // The little drone flies the path drawn on the drawing area.
+        FieldInfo line = screenType.GetField("uiLineRenderer"), drone = screenType.GetField("littleDrone");
+        ((UILineRenderer)line.GetValue(screen)).moveOnPath = ((Image)drone.GetValue(screen)).gameObject.AddComponent<MoveOnPath>();
         Set(screen, "jieLiDeviceObj", DevicePrefab<JLRemoteDevice>("JLRemoteDevice"));
         Set(screen, "realtekDeviceObj", DevicePrefab<RealtekRemoteDevice>("RealtekRemoteDevice"));
         Set(screen, "jieLiRTViewObj", ViewPrefab<JLRTPlayControl>("JLRTView"));

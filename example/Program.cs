@@ -68,6 +68,7 @@ public static class Program
                 case "focus": EngineHost.Focus(w[1] == "on"); break;
                 case "key": EngineHost.PressKey(KeyCode.Escape); break;
                 case "tilt": EngineHost.Acceleration = new Vector3(Number(w[1]), Number(w[2]), Number(w[3])); break;
+                case "mic": PhoneNative.HearFile(w[1]); break;
                 case "wait": return Number(w[1]);
                 case "screen": Console.WriteLine(EngineHost.Dump()); break;
                 case "quit": Application.Quit(); break;

@@ -1,8 +1,10 @@
 // Stand-in for the phone's native side (the Android plug-in that NativeHelper asks): the current
-// WiFi name, the storage folder, a two-button dialog, the WiFi settings page and the media scanner.
-// Nothing here is a real phone: the WiFi name comes from WIFI_SSID and is changed by the host, the
-// storage folder from PHONE_STORAGE, and dialogs, pages and scans are printed.
+// WiFi name, the storage folder, a two-button dialog, the WiFi settings page, the media scanner and
+// the microphone. Nothing here is a real phone: the WiFi name comes from WIFI_SSID and is changed by
+// the host, the storage folder from PHONE_STORAGE, dialogs, pages and scans are printed, and the
+// microphone hears the WAV files (16 kHz mono 16-bit) that the host hands it.
 using System;
+using System.Collections.Concurrent;
 using System.IO;
 
 namespace Phone
@@ -11,6 +13,7 @@ namespace Phone
     {
         static string ssid = Environment.GetEnvironmentVariable("WIFI_SSID") ?? "";
         static Action<int> dialogAnswer;
+        static readonly BlockingCollection<short[]> heard = new BlockingCollection<short[]>();
 
         // Raised when the phone joins another WiFi.
         public static event Action WifiChanged;
@@ -71,6 +74,30 @@ namespace Phone
             Console.WriteLine("phone: dialog answered " + index);
             answer(index);
             return true;
+        }
+
+        // Host side: the microphone hears the sound of a WAV file next (its data chunk's samples).
+        public static void HearFile(string path)
+        {
+            byte[] wav = File.ReadAllBytes(path);
+            int at = 12;
+            while (at + 8 <= wav.Length && System.Text.Encoding.ASCII.GetString(wav, at, 4) != "data")
+            {
+                at += 8 + BitConverter.ToInt32(wav, at + 4);
+            }
+            int size = Math.Min(BitConverter.ToInt32(wav, at + 4), wav.Length - at - 8);
+            short[] samples = new short[size / 2];
+            Buffer.BlockCopy(wav, at + 8, samples, 0, samples.Length * 2);
+            Console.WriteLine("phone: microphone hears " + path);
+            heard.Add(samples);
+        }
+
+        // What the microphone heard since the last call (16 kHz samples); null when it heard
+        // nothing within the timeout.
+        public static short[] RecordMicrophone(int timeoutMs)
+        {
+            short[] samples;
+            return heard.TryTake(out samples, timeoutMs) ? samples : null;
         }
     }
 }
