@@ -32,6 +32,11 @@ public static partial class Scenes
         // The little drone flies the path drawn on the drawing area.
         ((UILineRenderer)screenType.GetField("uiLineRenderer").GetValue(screen)).moveOnPath
             = ((Image)screenType.GetField("littleDrone").GetValue(screen)).GetComponent<MoveOnPath>();
+        // The stick groups hold the sticks; drawing mode hides the direction group (CanvasGroup).
+        GameObject dirGroup = (GameObject)screenType.GetField("dirJoystickGroup").GetValue(screen);
+        dirGroup.AddComponent<CanvasGroup>();
+        ((Joystick)screenType.GetField("rightJoystick").GetValue(screen)).transform.SetParent(dirGroup.transform, false);
+        ((Joystick)screenType.GetField("leftJoystick").GetValue(screen)).transform.SetParent(((GameObject)screenType.GetField("gasJoystickGroup").GetValue(screen)).transform, false);
         Set(screen, "jieLiDeviceObj", DevicePrefab<JLRemoteDevice>("JLRemoteDevice"));
         Set(screen, "realtekDeviceObj", DevicePrefab<RealtekRemoteDevice>("RealtekRemoteDevice"));
         Set(screen, "jieLiRTViewObj", ViewPrefab<JLRTPlayControl>("JLRTView"));
