@@ -37,6 +37,9 @@ public static partial class Scenes
         dirGroup.AddComponent<CanvasGroup>();
         ((Joystick)screenType.GetField("rightJoystick").GetValue(screen)).transform.SetParent(dirGroup.transform, false);
         ((Joystick)screenType.GetField("leftJoystick").GetValue(screen)).transform.SetParent(((GameObject)screenType.GetField("gasJoystickGroup").GetValue(screen)).transform, false);
+        GameObject recording = (GameObject)screenType.GetField("recodingGroup").GetValue(screen);
+        recording.AddComponent<RecordGroup>();
+        Label("RecordTime", recording.transform, "00:00");
         Set(screen, "jieLiDeviceObj", DevicePrefab<JLRemoteDevice>("JLRemoteDevice"));
         Set(screen, "realtekDeviceObj", DevicePrefab<RealtekRemoteDevice>("RealtekRemoteDevice"));
         Set(screen, "jieLiRTViewObj", ViewPrefab<JLRTPlayControl>("JLRTView"));
