@@ -169,9 +169,10 @@ public class PocketSphinx
             ps_end_utt(decoder);
             hyp = Hypothesis();
         }
-        Debug.Log("PocketSphinx: stopped, heard \"" + hyp + "\"");
+        Debug.Log("PocketSphinx: stopped");
         if (!string.IsNullOrEmpty(hyp))
         {
+            Debug.Log("PocketSphinx: heard \"" + hyp + "\"");
             onResult.Invoke(hyp);
         }
     }
