@@ -29,6 +29,14 @@ public static partial class Scenes
         Set(screen, "background", UI("background", canvas, 1280, 720).transform);
         Fill(screen, canvas);
         ((Image)screenType.GetField("littleDrone").GetValue(screen)).gameObject.AddComponent<MoveOnPath>();
+        // The little drone flies the path drawn on the drawing area.
+        ((UILineRenderer)screenType.GetField("uiLineRenderer").GetValue(screen)).moveOnPath
+            = ((Image)screenType.GetField("littleDrone").GetValue(screen)).GetComponent<MoveOnPath>();
+        // The stick groups hold the sticks; drawing mode hides the direction group (CanvasGroup).
+        GameObject dirGroup = (GameObject)screenType.GetField("dirJoystickGroup").GetValue(screen);
+        dirGroup.AddComponent<CanvasGroup>();
+        ((Joystick)screenType.GetField("rightJoystick").GetValue(screen)).transform.SetParent(dirGroup.transform, false);
+        ((Joystick)screenType.GetField("leftJoystick").GetValue(screen)).transform.SetParent(((GameObject)screenType.GetField("gasJoystickGroup").GetValue(screen)).transform, false);
         GameObject recording = (GameObject)screenType.GetField("recodingGroup").GetValue(screen);
         recording.AddComponent<RecordGroup>();
         Label("RecordTime", recording.transform, "00:00");
