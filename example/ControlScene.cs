@@ -31,6 +31,7 @@ public static partial class Scenes
         Component screen = root.AddComponent(screenType);
         Set(screen, "controlScene", EngineHost.ActiveScene);
         Set(screen, "background", UI("background", canvas, 1280, 720).transform);
+        Set(screen, "realtekWifiName", "ipcam");
         Fill(screen, canvas);
         Set(screen, "jieLiDeviceObj", DevicePrefab<JLRemoteDevice>("JLRemoteDevice"));
         Set(screen, "realtekDeviceObj", DevicePrefab<RealtekRemoteDevice>("RealtekRemoteDevice"));

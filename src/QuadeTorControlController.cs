@@ -123,9 +123,8 @@ public class QuadeTorControlController : MonoBehaviour {
         // Detection runs first because it records App.hardware and the SSID, which Connect and
         // later focus events read.
         HardwardType type = DetectHardware();
-        // The JieLi stack is always built here, even when the detected type is Realtek or Unknown;
-        // Connect still uses the detected type.
-        SwitchHardware(HardwardType.JieLi);
+        // The JieLi stack is built here unless the detected type is Realtek.
+        SwitchHardware(type == HardwardType.Realtek ? type : HardwardType.JieLi);
         Connect(type);
         // A missing key reads as 0, so the panel is shown on first run.
         int hide = PlayerPrefs.GetInt("hide_control");
