@@ -30,6 +30,9 @@ public static partial class Scenes
         Set(screen, "realtekWifiName", "ipcam");
         Fill(screen, canvas);
         ((Image)screenType.GetField("littleDrone").GetValue(screen)).gameObject.AddComponent<MoveOnPath>();
+        GameObject recording = (GameObject)screenType.GetField("recodingGroup").GetValue(screen);
+        recording.AddComponent<RecordGroup>();
+        Label("RecordTime", recording.transform, "00:00");
         Set(screen, "jieLiDeviceObj", DevicePrefab<JLRemoteDevice>("JLRemoteDevice"));
         Set(screen, "realtekDeviceObj", DevicePrefab<RealtekRemoteDevice>("RealtekRemoteDevice"));
         Set(screen, "jieLiRTViewObj", ViewPrefab<JLRTPlayControl>("JLRTView"));
@@ -76,6 +79,7 @@ public static partial class Scenes
             {
                 hidden.gameObject.SetActive(false);
             }
+            jh.showHideButton.GetComponentInChildren<Text>().text = "On";
         }
         if (screen is ControlController)
         {
