@@ -56,7 +56,7 @@ public class RealtekRemoteDevice : MonoBehaviour
     /// </summary>
     public void TakePhoto(Action<string, string> callback)
     {
-        Request("photo", "IMG_" + Stamp() + ".jpg", callback);
+        Request("photo", Stamp() + ".jpg", callback);
     }
 
     public void StartRecord(Action<string, string> callback)
@@ -70,7 +70,7 @@ public class RealtekRemoteDevice : MonoBehaviour
     /// </summary>
     public void StopRecord(Action<string, string> callback)
     {
-        Request("record/stop", "VID_" + Stamp() + ".avi", callback);
+        Request("record/stop", Stamp() + ".avi", callback);
     }
 
     private static string Stamp()

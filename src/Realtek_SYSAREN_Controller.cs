@@ -290,7 +290,7 @@ public class Realtek_SYSAREN_Controller : ProtocolController
                     ShowToast("error：" + error);
                     return;
                 }
-                File.WriteAllBytes(Path.Combine(device.GetMediaPath(), "IMG_" + DateTime.Now.ToString("yyyyMMdd_HHmmss_fff") + ".jpg"), frame);
+                File.WriteAllBytes(Path.Combine(device.GetMediaPath(), DateTime.Now.ToString("yyyyMMdd_HHmmss_fff") + ".jpg"), frame);
             }
             ShowToast(I18n.Instance.s("takephotoSuccess"));
         });
