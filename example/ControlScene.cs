@@ -27,6 +27,7 @@ public static partial class Scenes
         Component screen = root.AddComponent(screenType);
         Set(screen, "controlScene", EngineHost.ActiveScene);
         Set(screen, "background", UI("background", canvas, 1280, 720).transform);
+        Set(screen, "realtekWifiName", "ipcam");
         Fill(screen, canvas);
         ((Image)screenType.GetField("littleDrone").GetValue(screen)).gameObject.AddComponent<MoveOnPath>();
         // The little drone flies the path drawn on the drawing area.
