@@ -38,7 +38,7 @@ public class FYDUIState
             if (instance == null)
             {
                 instance = File.Exists(FilePath) ? JsonMapper.ToObject<FYDUIState>(File.ReadAllText(FilePath)) : new FYDUIState();
-                Application.quitting += instance.Save;
+                Application.quitting += () => instance.Save();
             }
             return instance;
         }

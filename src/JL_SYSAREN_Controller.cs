@@ -746,9 +746,9 @@ public class JL_SYSAREN_Controller : ProtocolController
         }
         if (this.dataClient != null)
         {
-            // Once the gimbal has been reported, the data client is never paused, so packets keep
-            // flowing even when the controller is paused.
-            if (!g_ISCLOUD)
+            // Once the gimbal or a recording has been reported, the data client is never paused,
+            // so packets keep flowing even when the controller is paused.
+            if (!g_ISCLOUD && !g_ISREC)
             {
                 this.dataClient.pause = this.pause;
             }

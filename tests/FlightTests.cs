@@ -333,6 +333,19 @@ public class FlightTests : IDisposable
     }
 
     [Fact]
+    public void DronesRecordingKeepsPacketsFlowingWhileHidden()
+    {
+        Start("ControlController");
+        Feedback(0x02, 0);
+        TestHost.Click("showHideButton");
+        Packet();
+        int n = Count;
+        byte[] p = Packet(0.3f);
+        Assert.True(Count > n);
+        Assert.Equal(0, p[ISON]);
+    }
+
+    [Fact]
     public void JhExtras()
     {
         Start(Jh);

@@ -99,6 +99,7 @@ public class MenuTests
         Assert.Equal(new Color(1, 0.5f, 0), TestHost.Find("LanguageSelector/Français/Text").GetComponent<Text>().color);
         TestHost.Click("SettingButton");
         Assert.False(Panel.activeSelf);
+        I18n.Instance.CurrentLocale = I18n.EN_US;
     }
 
     [Fact]

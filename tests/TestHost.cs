@@ -10,24 +10,28 @@ public static class TestHost
     public static readonly string Root = Path.Combine(Path.GetTempPath(), "drone-tests-" + Environment.ProcessId);
     static bool started;
 
-    // Loads a scene of the start on a fresh engine, in English, the phone on the given WiFi.
+    // Before any test touches App or the drone: both on this machine unless DRONE_HOST says where.
+    [System.Runtime.CompilerServices.ModuleInitializer]
+    internal static void PointAtThisMachine()
+    {
+        if (Environment.GetEnvironmentVariable("DRONE_HOST") == null)
+        {
+            Environment.SetEnvironmentVariable("DRONE_HOST", "127.0.0.1");
+        }
+    }
+
+    // Loads a scene of the start on a fresh engine, the phone on the given WiFi.
     public static void Load(string scene, string ssid = "", string screen = "ControlController")
     {
         if (!started)
         {
             started = true;
-            if (Environment.GetEnvironmentVariable("DRONE_HOST") == null)
-            {
-                Environment.SetEnvironmentVariable("DRONE_HOST", "127.0.0.1");
-                Drone.Host = "127.0.0.1";
-            }
             Environment.SetEnvironmentVariable("PHONE_STORAGE", Path.Combine(Root, "phone"));
             EngineHost.PersistentDataPath = Path.Combine(Root, "appdata");
             Scenes.Register();
             Drone.Start(Path.Combine(Root, "card"), false);
         }
         EngineHost.Reset();
-        I18n.Instance.CurrentLocale = I18n.EN_US;
         Scenes.ControlScreen = screen;
         PhoneNative.JoinWifi(ssid);
         EngineHost.LoadScene(scene);
