@@ -324,12 +324,7 @@ public class FlightTests : IDisposable
         Feedback(0x01, 2);
         Until(() => !Shown("recodingGroup") && !CardRecording());
 
-        TestHost.Click("showHideButton");
-        Packet();
-        int n = Count;
-        byte[] p = Packet(0.3f);
-        Assert.True(Count > n);
-        Assert.Equal(0, p[ISON]);
+        AssertFlowingWhileHidden();
     }
 
     [Fact]
@@ -337,6 +332,12 @@ public class FlightTests : IDisposable
     {
         Start("ControlController");
         Feedback(0x02, 0);
+        AssertFlowingWhileHidden();
+    }
+
+    // Hidden controls still send, saying off.
+    static void AssertFlowingWhileHidden()
+    {
         TestHost.Click("showHideButton");
         Packet();
         int n = Count;
