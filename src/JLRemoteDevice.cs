@@ -294,6 +294,9 @@ public class JLRemoteDevice : MonoBehaviour
         recordFile.Position = 0;
         recordFile.Write(header, 0, header.Length);
         Debug.Log("recorded " + recordFile.Name + ": " + recordFrames + " frames");
+        // The newest frame is the video's thumbnail in the preview folder the media browser reads.
+        string preview = Directory.CreateDirectory(Path.Combine(GetMediaPath(), "preview")).FullName;
+        File.WriteAllBytes(Path.Combine(preview, Path.GetFileName(recordFile.Name) + ".jpg"), lastFrame);
         recordFile.Close();
         recordFile = null;
     }

@@ -327,6 +327,13 @@ public class Realtek_SYSAREN_Controller : ProtocolController
             RealtekRemoteDevice.GetInstance().StopRecord((error, path) =>
             {
                 ShowToast(error != null ? "错误: " + error : I18n.Instance.s("StopRecord"));
+                byte[] frame = rtPlayControl.GetNewestFrame();
+                if (error == null && frame != null)
+                {
+                    // The newest live frame is the video's thumbnail in the preview folder.
+                    string preview = Directory.CreateDirectory(Path.Combine(Path.GetDirectoryName(path), "preview")).FullName;
+                    File.WriteAllBytes(Path.Combine(preview, Path.GetFileName(path) + ".jpg"), frame);
+                }
             });
         }
     }

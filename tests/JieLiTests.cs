@@ -190,7 +190,9 @@ public class JieLiTests : IDisposable
             Assert.False(Device.IsRecording);
             Assert.False(group.activeSelf);
             Assert.Equal(onPhone + 1, Files(media, ".avi"));
-            byte[] avi = File.ReadAllBytes(Directory.GetFiles(media, "*.avi").OrderBy(f => f).Last());
+            string recorded = Directory.GetFiles(media, "*.avi").OrderBy(f => f).Last();
+            Assert.True(File.Exists(Path.Combine(media, "preview", Path.GetFileName(recorded) + ".jpg")));
+            byte[] avi = File.ReadAllBytes(recorded);
             int frames = BitConverter.ToInt32(avi, 48);
             Assert.True(frames > 0);
             Assert.Equal(avi.Length - 8, BitConverter.ToInt32(avi, 4));

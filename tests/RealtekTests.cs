@@ -181,7 +181,9 @@ public class RealtekTests : IDisposable
         Thread.Sleep(200);
         TestHost.Click("recordButton");
         Assert.True(Until(() => Shown(I18n.Instance.s("StopRecord"))));
-        byte[] video = File.ReadAllBytes(Directory.GetFiles(MediaFolder, "*.avi").Single());
+        string recorded = Directory.GetFiles(MediaFolder, "*.avi").Single();
+        Assert.True(File.Exists(Path.Combine(MediaFolder, "preview", Path.GetFileName(recorded) + ".jpg")));
+        byte[] video = File.ReadAllBytes(recorded);
         Assert.Equal("RIFF", System.Text.Encoding.ASCII.GetString(video, 0, 4));
         Assert.False(TestHost.Find("recodingGroup").activeSelf);
     }
