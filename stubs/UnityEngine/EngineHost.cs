@@ -55,7 +55,6 @@ namespace UnityEngine
             public bool Is(MonoBehaviour mb, string name) { return ReferenceEquals(target, mb) && (name == null || method == name); }
         }
 
-        public static int MainThreadId { get; private set; } = Thread.CurrentThread.ManagedThreadId;
         public static string ActiveScene { get; private set; } = "";
         public static string ProductName { get; set; } = "DroneCam";
         public static string Version { get; set; } = "1.0.0";
@@ -120,8 +119,6 @@ namespace UnityEngine
             if (!(parent is null)) g.tr.SetParent(parent, false);
             return g;
         }
-
-        public static T Add<T>(GameObject go) where T : Component { return go.AddComponent<T>(); }
 
         public static GameObject Find(string name, bool includeInactive = false)
         {
@@ -540,7 +537,6 @@ namespace UnityEngine
         public static void Frame(float dt)
         {
             if (inFrame) throw new InvalidOperationException("EngineHost.Frame called inside a frame");
-            MainThreadId = Thread.CurrentThread.ManagedThreadId;
             inFrame = true;
             try
             {
