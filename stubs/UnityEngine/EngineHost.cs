@@ -665,6 +665,8 @@ namespace UnityEngine
             sb.Append(' ', depth * 2).Append(g.name);
             Text text = Shown<Text>(g);
             if (text != null) sb.Append(" text=\"").Append((text.text ?? "").Replace("\n", "\\n")).Append('"');
+            if (text != null && text.color != Color.white) sb.Append(" color=#").Append(((int)(text.color.r * 255)).ToString("X2"))
+                .Append(((int)(text.color.g * 255)).ToString("X2")).Append(((int)(text.color.b * 255)).ToString("X2"));
             Image image = Shown<Image>(g);
             if (image != null && image.sprite != null) sb.Append(" sprite=").Append(image.sprite.name);
             RawImage raw = Shown<RawImage>(g);
