@@ -47,6 +47,8 @@ public static class Drone
         {
             Command(line.Trim());
         }
+        // With no more input the drone goes on serving until it is stopped.
+        System.Threading.Thread.Sleep(System.Threading.Timeout.Infinite);
         return 0;
     }
 
