@@ -13,7 +13,7 @@ using UnityEngine.Events;
 /// </summary>
 public class CustomDataClient : MonoBehaviour
 {
-    public const int PORT = 6666;
+    const int PORT = 6666;
 
     public bool pause;
     public UnityEvent<byte[]> m_OnRecvEvent = new UnityEvent<byte[]>();

@@ -13,7 +13,6 @@ public static class JLCommon
 
     public const string ARGS_ACCEPTED = "ARGS_ACCEPTED";
     public const string ARGS_DEVICE_HAS_TAKEN = "ARGS_DEVICE_HAS_TAKEN";
-    public const string ARGS_FAILED = "ARGS_FAILED";
     public const string ARGS_SDCARD_ONLINE = "ARGS_SDCARD_ONLINE";
     public const string ARGS_SDCARD_OFFLINE = "ARGS_SDCARD_OFFLINE";
     public const string ARGS_SDCARD_OUTMEMORY = "ARGS_SDCARD_OUTMEMORY";
@@ -26,5 +25,4 @@ public static class JLCommon
     public const string ARGS_RT_STREAM_720P = "ARGS_RT_STREAM_720P";
     public const string ARGS_RT_STREAM_1080 = "ARGS_RT_STREAM_1080";
     public const string ARGS_HD_SUPPORTED = "ARGS_HD_SUPPORTED";
-    public const string ARGS_HD_UNSUPPORTED = "ARGS_HD_UNSUPPORTED";
 }

@@ -89,8 +89,8 @@ public class JLRTPlayControl : MonoBehaviour
         if (JLRemoteDevice.GetInstance() != null)
         {
             JLRemoteDevice.GetInstance().onConnect.RemoveListener(StartRTPlay);
-            StopRTPlay();
         }
+        StopRTPlay();
     }
 
     // Asks the drone to send its frames to this view's UDP port, in SizeMode (1080 in the VGA
@@ -135,7 +135,10 @@ public class JLRTPlayControl : MonoBehaviour
         {
             return;
         }
-        JLRemoteDevice.GetInstance().Request(JLCommon.CMD_RT_STREAM_CLOSE, null);
+        if (JLRemoteDevice.GetInstance() != null)
+        {
+            JLRemoteDevice.GetInstance().Request(JLCommon.CMD_RT_STREAM_CLOSE, null);
+        }
         udp.Close();
         udp = null;
         opened = false;

@@ -294,10 +294,14 @@ public class JLRemoteDevice : MonoBehaviour
         recordFile.Position = 0;
         recordFile.Write(header, 0, header.Length);
         Debug.Log("recorded " + recordFile.Name + ": " + recordFrames + " frames");
-        // The newest frame is the video's thumbnail in the preview folder the media browser reads.
-        string preview = Directory.CreateDirectory(Path.Combine(GetMediaPath(), "preview")).FullName;
-        File.WriteAllBytes(Path.Combine(preview, Path.GetFileName(recordFile.Name) + ".jpg"), lastFrame);
+        string name = Path.GetFileName(recordFile.Name);
         recordFile.Close();
+        // The newest frame is the video's thumbnail in the preview folder the media browser reads.
+        if (lastFrame != null)
+        {
+            string preview = Directory.CreateDirectory(Path.Combine(GetMediaPath(), "preview")).FullName;
+            File.WriteAllBytes(Path.Combine(preview, name + ".jpg"), lastFrame);
+        }
         recordFile = null;
     }
 

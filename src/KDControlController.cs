@@ -370,7 +370,7 @@ public class KDControlController : MonoBehaviour
 				remoteDevice.isConnected = false;
 			}
 			// An SSID that matches neither chip still falls back to JieLi, so this method never
-			// returns Undetected. If the previous type was already JieLi, the device is marked
+			// returns None. If the previous type was already JieLi, the device is marked
 			// disconnected first so that Connect builds a new client for the new network.
 			App.hardware = HardwardType.JieLi;
 		}

@@ -24,8 +24,8 @@ public static class Looper
         }
     }
 
-    // Call once from the main thread before other threads use RunInMainThread.
-    public static void Prepare()
+    // Makes the hidden object that runs the queue, on the main thread.
+    static void Prepare()
     {
         if (pump == null)
         {

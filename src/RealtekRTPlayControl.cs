@@ -14,7 +14,7 @@ using UnityEngine.UI;
 /// </summary>
 public class RealtekRTPlayControl : MonoBehaviour
 {
-    public const int VIDEO_PORT = 3335;
+    const int VIDEO_PORT = 3335;
     public Text fpsText;
     public Text delayText;
 

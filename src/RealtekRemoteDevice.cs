@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Net.Http;
+using Phone;
 using UnityEngine;
 
 /// <summary>
@@ -11,7 +12,7 @@ using UnityEngine;
 /// </summary>
 public class RealtekRemoteDevice : MonoBehaviour
 {
-    public const int HTTP_PORT = 80;
+    const int HTTP_PORT = 80;
     private static RealtekRemoteDevice instance;
     private static readonly HttpClient http = new HttpClient { Timeout = TimeSpan.FromSeconds(5) };
 
@@ -37,7 +38,7 @@ public class RealtekRemoteDevice : MonoBehaviour
     /// </summary>
     public string GetMediaPath()
     {
-        string storage = PhoneStorage();
+        string storage = PhoneNative.GetStorageDirectory();
         string path = Path.Combine(storage, Application.productName, Application.productName + "Record");
         Directory.CreateDirectory(path);
         return path;
@@ -76,16 +77,6 @@ public class RealtekRemoteDevice : MonoBehaviour
     private static string Stamp()
     {
         return DateTime.Now.ToString("yyyyMMdd_HHmmss_fff");
-    }
-
-    private string PhoneStorage()
-    {
-        NativeHelper helper = GetComponent<NativeHelper>();
-        if (helper == null)
-        {
-            helper = gameObject.AddComponent<NativeHelper>();
-        }
-        return helper.GetStorageDirectory();
     }
 
     // GET http://DRONE_HOST/path; with a file name the answer's body is saved under it in the

@@ -59,7 +59,7 @@ public class Realtek_SYSAREN_Controller : ProtocolController
         }
     }
 
-    public int speedIndex
+    private int speedIndex
     {
         get { return uiState.speedIndex; }
         set
@@ -367,7 +367,7 @@ public class Realtek_SYSAREN_Controller : ProtocolController
     /// Altitude hold: take off, land and stop shown, the throttle centred with spring-back; off,
     /// the throttle rests at its bottom.
     /// </summary>
-    public bool StaticHeightMode
+    private bool StaticHeightMode
     {
         get { return uiState.staticHeightMode; }
         set
@@ -389,7 +389,7 @@ public class Realtek_SYSAREN_Controller : ProtocolController
     /// <summary>
     /// Gravity mode: the right stick follows the phone's tilt and takes no touch.
     /// </summary>
-    public bool GravityMode
+    private bool GravityMode
     {
         get { return uiState.gravityMode; }
         set

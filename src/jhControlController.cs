@@ -429,7 +429,7 @@ public class jhControlController : MonoBehaviour
 
     /// <summary>
     /// Maps the SSID to a hardware type. An SSID that is not recognised falls back to JieLi, so
-    /// UnKnown is never returned from here. If the previous hardware was JieLi, that device is
+    /// None is never returned from here. If the previous hardware was JieLi, that device is
     /// marked disconnected, which forces Connect to create a new client.
     /// </summary>
     HardwardType DetectHardware()
@@ -758,7 +758,7 @@ public class jhControlController : MonoBehaviour
     /// </summary>
     public void OpenSetting()
     {
-        // UnKnown falls through to the JieLi settings scene.
+        // None falls through to the JieLi settings scene.
         if (App.hardware == HardwardType.JieLi)
         {
             Application.LoadLevel("Settings");

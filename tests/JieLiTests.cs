@@ -75,7 +75,7 @@ public class JieLiTests : IDisposable
         {
             StringWriter output = new StringWriter();
             TextWriter console = Console.Out;
-            Console.SetOut(output);
+            Console.SetOut(TextWriter.Synchronized(output));
             Connect(screen);
             Console.SetOut(console);
             Assert.True(Device.isConnected);

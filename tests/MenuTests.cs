@@ -40,7 +40,7 @@ public class MenuTests
         TestHost.Load("VALLATROMainScene", "home");
         var output = new StringWriter();
         var console = System.Console.Out;
-        System.Console.SetOut(output);
+        System.Console.SetOut(TextWriter.Synchronized(output));
         TestHost.Click("WifiButton");
         System.Console.SetOut(console);
         Assert.Contains("phone: WiFi settings page opened", output.ToString());
@@ -50,7 +50,11 @@ public class MenuTests
     public void QuitClosesTheDeviceLinkAndEscapeQuits()
     {
         TestHost.Load("Control", "YD-1234");
-        EngineHost.Step(1);
+        for (int i = 0; i < 100 && !JLRemoteDevice.GetInstance().isConnected; i++)
+        {
+            System.Threading.Thread.Sleep(20);
+            EngineHost.Step(0.02f);
+        }
         Assert.True(JLRemoteDevice.GetInstance().isConnected);
         EngineHost.LoadScene("VALLATROMainScene");
         EngineHost.Step(0.1f);

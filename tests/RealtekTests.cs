@@ -13,10 +13,12 @@ public class RealtekTests : IDisposable
 {
     readonly TextWriter console = Console.Out;
     readonly StringWriter log = new StringWriter();
+    readonly TextWriter synced;
 
     public RealtekTests()
     {
-        Console.SetOut(TextWriter.Synchronized(log));
+        synced = TextWriter.Synchronized(log);
+        Console.SetOut(synced);
     }
 
     public void Dispose()
@@ -26,7 +28,7 @@ public class RealtekTests : IDisposable
 
     string Log
     {
-        get { lock (log) return log.ToString(); }
+        get { lock (synced) return log.ToString(); }
     }
 
     // The screen on the drone's Realtek WiFi, its modes off, at full speed, the controls shown.
