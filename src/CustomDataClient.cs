@@ -73,8 +73,10 @@ public class CustomDataClient : MonoBehaviour
                     return;
                 }
             }
-            catch (ObjectDisposedException)
+            catch (Exception)
             {
+                // The socket was closed under the receive (a disposed UdpClient may also throw
+                // NullReferenceException): this link is over.
                 return;
             }
         }
