@@ -1501,6 +1501,7 @@ public class Sydelia_SYSAREN_Controller : ProtocolController
 
     public override void OnReturnBackButtonClick(Button button)
     {
+        oneKeyReturn = !oneKeyReturn;
     }
 
     /// <summary>

@@ -222,8 +222,7 @@ public class FlightTests : IDisposable
         Assert.Equal(CORRECTION, Packet()[FLAG]);
         TestHost.Click("noHeadButton");
         TestHost.Click("returnButton");
-        // Sydelia's controller has no one-key return.
-        Assert.Equal(screen == Sydelia ? NO_HEAD : NO_HEAD | RETURN_BACK, Packet(1.5f)[FLAG]);
+        Assert.Equal(NO_HEAD | RETURN_BACK, Packet(1.5f)[FLAG]);
     }
 
     [Theory, MemberData(nameof(Screens))]
