@@ -63,7 +63,13 @@ public class CustomDataClient : MonoBehaviour
             try
             {
                 System.Net.IPEndPoint from = null;
-                received.Enqueue(udp.Receive(ref from));
+                byte[] data = udp.Receive(ref from);
+                if (data.Length == 0)
+                {
+                    // A read cut short by the socket's shutdown, no frame of the drone's: this link is over.
+                    return;
+                }
+                received.Enqueue(data);
             }
             catch (SocketException e)
             {

@@ -326,6 +326,28 @@ public class FlightTests : IDisposable
         AssertFlowingWhileHidden();
     }
 
+    // A receive cut short by its socket's shutdown (closing the socket shuts it down first) hands
+    // the screen no frame, and the link opened again hears the drone.
+    [Fact]
+    public void ShutDownReceiveHandsOnNothing()
+    {
+        Start("KDControlController");
+        CustomDataClient link = UnityEngine.Object.FindObjectsOfType<CustomDataClient>()[0];
+        var udp = (System.Net.Sockets.UdpClient)typeof(CustomDataClient).GetField("client", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(link);
+        StringWriter output = new StringWriter();
+        TextWriter console = Console.Out;
+        Console.SetOut(TextWriter.Synchronized(output));
+        udp.Client.Shutdown(System.Net.Sockets.SocketShutdown.Both);
+        Run(0.3f);
+        Console.SetOut(console);
+        Assert.DoesNotContain("IndexOutOfRange", output.ToString());
+        link.InitSocket();
+        Packet(0.5f);
+        int files = CardFiles();
+        Feedback(0x01, 1);
+        Until(() => CardFiles() == files + 1);
+    }
+
     [Fact]
     public void DronesRecordingKeepsPacketsFlowingWhileHidden()
     {
