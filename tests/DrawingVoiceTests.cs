@@ -206,20 +206,13 @@ public class DrawingVoiceTests : IDisposable
     public void ChineseModelIsMissingAndNothingListens()
     {
         I18n.Instance.CurrentLocale = I18n.ZH_CN;
-        TextWriter was = Console.Out;
-        var log = new StringWriter();
-        Console.SetOut(TextWriter.Synchronized(log));
-        try
+        string log = TestHost.Capture(() =>
         {
             Start("DortatraControlController");
             TestHost.Click("staticHeightButton");
             TestHost.Click("voiceButton");
-        }
-        finally
-        {
-            Console.SetOut(was);
-        }
-        Assert.Contains("model zh-ptm is missing", log.ToString());
+        });
+        Assert.Contains("model zh-ptm is missing", log);
         Assert.False(PocketSphinx.Instance.isRecognizing);
     }
 }

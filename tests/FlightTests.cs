@@ -334,13 +334,12 @@ public class FlightTests : IDisposable
         Start("KDControlController");
         CustomDataClient link = UnityEngine.Object.FindObjectsOfType<CustomDataClient>()[0];
         var udp = (System.Net.Sockets.UdpClient)typeof(CustomDataClient).GetField("client", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(link);
-        StringWriter output = new StringWriter();
-        TextWriter console = Console.Out;
-        Console.SetOut(TextWriter.Synchronized(output));
-        udp.Client.Shutdown(System.Net.Sockets.SocketShutdown.Both);
-        Run(0.3f);
-        Console.SetOut(console);
-        Assert.DoesNotContain("IndexOutOfRange", output.ToString());
+        string output = TestHost.Capture(() =>
+        {
+            udp.Client.Shutdown(System.Net.Sockets.SocketShutdown.Both);
+            Run(0.3f);
+        });
+        Assert.DoesNotContain("IndexOutOfRange", output);
         link.InitSocket();
         Packet(0.5f);
         int files = CardFiles();

@@ -73,13 +73,9 @@ public class JieLiTests : IDisposable
     {
         foreach (string screen in Screens)
         {
-            StringWriter output = new StringWriter();
-            TextWriter console = Console.Out;
-            Console.SetOut(TextWriter.Synchronized(output));
-            Connect(screen);
-            Console.SetOut(console);
+            string output = TestHost.Capture(() => Connect(screen));
             Assert.True(Device.isConnected);
-            Assert.Contains("验证回调", output.ToString());
+            Assert.Contains("验证回调", output);
             EngineHost.Focus(false);
             EngineHost.Focus(true);
             EngineHost.Step(0.2f);

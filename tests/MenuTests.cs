@@ -38,12 +38,7 @@ public class MenuTests
     public void WifiButtonOpensThePhonesWifiSettings()
     {
         TestHost.Load("VALLATROMainScene", "home");
-        var output = new StringWriter();
-        var console = System.Console.Out;
-        System.Console.SetOut(TextWriter.Synchronized(output));
-        TestHost.Click("WifiButton");
-        System.Console.SetOut(console);
-        Assert.Contains("phone: WiFi settings page opened", output.ToString());
+        Assert.Contains("phone: WiFi settings page opened", TestHost.Capture(() => TestHost.Click("WifiButton")));
     }
 
     [Fact]
@@ -70,6 +65,8 @@ public class MenuTests
     [Fact]
     public void AltitudeHoldSwitchIsSavedForTheNextStart()
     {
+        // Read back as at a start, so that it is saved on quit (other tests set it in place).
+        typeof(FYDUIState).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
         TestHost.Load("VALLATROMainScene", "home");
         bool before = FYDUIState.Instance.staticHeightMode;
         if (!Panel.activeSelf)

@@ -48,4 +48,26 @@ public static class TestHost
         EngineHost.Click(EngineHost.Find(name));
         EngineHost.Step(0.1f);
     }
+
+    // What the app and the drone print while the action runs.
+    public static string Capture(Action action)
+    {
+        TextWriter console = Console.Out;
+        StringWriter output = new StringWriter();
+        TextWriter synced = TextWriter.Synchronized(output);
+        Console.SetOut(synced);
+        try
+        {
+            action();
+        }
+        finally
+        {
+            Console.SetOut(console);
+        }
+        // A thread may still be writing a line it began before the console was given back.
+        lock (synced)
+        {
+            return output.ToString();
+        }
+    }
 }
