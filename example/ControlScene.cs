@@ -69,20 +69,20 @@ public static partial class Scenes
             foreach (checkBox box in new[] { jh.box1, jh.box2, jh.box3, jh.box4 })
             {
                 box.transform.SetParent(jh.setView.transform, false);
-                box.leftBtn.onClick.AddListener(box.OnLeftTouch);
-                box.rightBtn.onClick.AddListener(box.OnRightTouch);
+                box.leftBtn.onClick.AddPersistentListener(box.OnLeftTouch);
+                box.rightBtn.onClick.AddPersistentListener(box.OnRightTouch);
                 box.leftText.text = "On";
                 box.rightText.text = "Off";
             }
             Button("SetViewBackground", jh.setView.transform, jh.OnSetViewBackgroundTouch);
             jh.setView.gameObject.SetActive(false);
-            jh.setBtn.onClick.AddListener(jh.OnSetButtonTouch);
-            jh.leftBtn.onClick.AddListener(jh.OnShowLeftSideTouch);
-            jh.rightBtn.onClick.AddListener(jh.OnShowLeftSideTouch);
-            jh.voiceButton.onClick.AddListener(jh.OnVoiceStartTouch);
-            jh.voiceStopButton.onClick.AddListener(jh.OnVoiceStopTouch);
-            jh.vrButton.onClick.AddListener(jh.OnVRButtonTouch);
-            jh.VRCloseButton.onClick.AddListener(jh.OnVRCloseTouch);
+            jh.setBtn.onClick.AddPersistentListener(jh.OnSetButtonTouch);
+            jh.leftBtn.onClick.AddPersistentListener(jh.OnShowLeftSideTouch);
+            jh.rightBtn.onClick.AddPersistentListener(jh.OnShowLeftSideTouch);
+            jh.voiceButton.onClick.AddPersistentListener(jh.OnVoiceStartTouch);
+            jh.voiceStopButton.onClick.AddPersistentListener(jh.OnVoiceStopTouch);
+            jh.vrButton.onClick.AddPersistentListener(jh.OnVRButtonTouch);
+            jh.VRCloseButton.onClick.AddPersistentListener(jh.OnVRCloseTouch);
             foreach (Button hidden in new[] { jh.leftBtn, jh.rightBtn, jh.voiceStopButton, jh.VRCloseButton })
             {
                 hidden.gameObject.SetActive(false);
@@ -110,7 +110,7 @@ public static partial class Scenes
         MethodInfo m = c.GetType().GetMethod(method, Type.EmptyTypes);
         if (f != null && m != null)
         {
-            ((Button)f.GetValue(c)).onClick.AddListener(() => m.Invoke(c, null));
+            ((Button)f.GetValue(c)).onClick.AddPersistentListener(() => m.Invoke(c, null));
         }
     }
 

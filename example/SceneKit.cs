@@ -39,7 +39,7 @@ public static class SceneKit
         Label("Text", go.transform, label);
         if (onClick != null)
         {
-            button.onClick.AddListener(() => onClick());
+            button.onClick.AddPersistentListener(() => onClick());
         }
         return button;
     }

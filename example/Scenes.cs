@@ -92,7 +92,7 @@ public static partial class Scenes
         setting.cnText = Button("ChineseButton", setting.languageBG.transform, setting.onChinaButtonTouch, "中文").GetComponentInChildren<Text>();
         setting.enText = Button("EnglishButton", setting.languageBG.transform, setting.onEnglishButtonTouch, "English").GetComponentInChildren<Text>();
         Fill(setting, canvas);
-        setting.changeButton.onClick.AddListener(setting.onChangeButtonTouch);
+        setting.changeButton.onClick.AddPersistentListener(setting.onChangeButtonTouch);
         Fill(view, canvas);
         Button("OptionTab", canvas, view.OnOptionTouch, "Option");
         Button("ControlTab", canvas, view.OnControlTouch, "Control");

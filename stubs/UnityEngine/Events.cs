@@ -1,7 +1,9 @@
 // Stand-in for the Unity engine's events (UnityEngine.Events), written from the callers, not
-// Unity's code. Only runtime listeners exist; Invoke calls a snapshot of them.
+// Unity's code. Invoke calls a snapshot of the persistent listeners (those a scene holds, added by
+// the host) and then the runtime ones; RemoveAllListeners removes the runtime ones.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine.Events
 {
@@ -13,10 +15,12 @@ namespace UnityEngine.Events
     public abstract class UnityEventBase
     {
         [NonSerialized] readonly List<Delegate> calls = new List<Delegate>();
+        [NonSerialized] readonly List<Delegate> persistentCalls = new List<Delegate>();
 
         protected void AddCall(Delegate call) { if (call != null) calls.Add(call); }
+        protected void AddPersistentCall(Delegate call) { if (call != null) persistentCalls.Add(call); }
         protected void RemoveCall(Delegate call) { calls.RemoveAll(d => d.Equals(call)); }
-        protected Delegate[] Calls() { return calls.ToArray(); }
+        protected Delegate[] Calls() { return persistentCalls.Concat(calls).ToArray(); }
         public void RemoveAllListeners() { calls.Clear(); }
     }
 
@@ -24,6 +28,8 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) { AddCall(call); }
+        // Host side (not Unity's): a listener the scene holds.
+        public void AddPersistentListener(UnityAction call) { AddPersistentCall(call); }
         public void RemoveListener(UnityAction call) { RemoveCall(call); }
         public void Invoke() { foreach (UnityAction a in Calls()) a(); }
     }
