@@ -137,10 +137,6 @@ public class Joystick : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, I
                 // on a 200-wide pad gives x = 0.5.
                 pos.x = (pos.x / (rect.sizeDelta.x / 2f));
                 pos.y = (pos.y / (rect.sizeDelta.y / 2f));
-                if (pos.magnitude > 1.0f)
-                {
-                    pos = pos.normalized;
-                }
 
                 // Dead zone per axis: values below the start threshold read as 0, and a disabled
                 // axis always reads 0.
@@ -152,6 +148,11 @@ public class Joystick : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, I
                 if (!horizontal || horizontalStartMove > Mathf.Abs(pos.x))
                 {
                     pos.x = 0;
+                }
+
+                if (pos.magnitude > 1.0f)
+                {
+                    pos = pos.normalized;
                 }
 
                 InputVector = pos;

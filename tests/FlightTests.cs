@@ -169,6 +169,11 @@ public class FlightTests : IDisposable
         Assert.Equal(255, p[AIL]);
         Assert.Equal(255, p[THR]);
         Program.Release(TestHost.Find("rightJoystick"));
+        // A stick that only moves sideways gives full deflection off its centre line.
+        TestHost.Find("rightJoystick").GetComponent<Joystick>().vertical = false;
+        Stick("rightJoystick", 1, 0.8f);
+        Assert.Equal(255, Packet()[AIL]);
+        Program.Release(TestHost.Find("rightJoystick"));
         TestHost.Click("speedButton");
         Stick("rightJoystick", 1, 0);
         Assert.Equal(167, Packet()[AIL]);
