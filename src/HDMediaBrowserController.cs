@@ -60,7 +60,7 @@ public class HDMediaBrowserController : MonoBehaviour
 				TFCardVideoWrapper.SetActive(false);
 			}
 			
-			// Registered only for this device type. OnDisable removes it under the same condition,
+			// Registered only for this device type. OnDestroy removes it under the same condition,
 			// so a listener is never added twice across visits.
 			JLRemoteDevice.GetInstance().onReceive.AddListener (JieLiOnReceive);
 		}
@@ -98,7 +98,7 @@ public class HDMediaBrowserController : MonoBehaviour
 
 	}
 
-	void OnDisable(){
+	void OnDestroy(){
 		if (App.isVALLATRODevice) {
 			JLRemoteDevice.GetInstance().onReceive.RemoveListener (JieLiOnReceive);
 		}
@@ -137,8 +137,8 @@ public class HDMediaBrowserController : MonoBehaviour
 		while (offsetMin.x > 0f) {
 
 			used += Time.deltaTime;
-			offsetMin.x = Mathf.Lerp (minX, 0f, 1);
-			offsetMax.x = Mathf.Lerp (maxX, 0f, 1);
+			offsetMin.x = Mathf.Lerp (minX, 0f, used / duration);
+			offsetMax.x = Mathf.Lerp (maxX, 0f, used / duration);
 			Debug.Log ("minx "+offsetMin.x);
 			rect.offsetMax = offsetMax;
 			rect.offsetMin = offsetMin;
@@ -161,8 +161,8 @@ public class HDMediaBrowserController : MonoBehaviour
 		while (offsetMin.x < 1280) {
 
 			used += Time.deltaTime;
-			offsetMin.x = Mathf.Lerp (minX, 1280, 1);
-			offsetMax.x = Mathf.Lerp (maxX, 1280, 1);
+			offsetMin.x = Mathf.Lerp (minX, 1280, used / duration);
+			offsetMax.x = Mathf.Lerp (maxX, 1280, used / duration);
 			Debug.Log ("minx "+offsetMin.x);
 			rect.offsetMax = offsetMax;
 			rect.offsetMin = offsetMin;

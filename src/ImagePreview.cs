@@ -39,7 +39,7 @@ public class ImagePreview : MonoBehaviour {
         rect.offsetMax = new Vector2(0f, 0f);
         rect.offsetMin = new Vector2(0f, 0f);
         rect.localScale = new Vector3(1f, 1f, 1f);
-        canvas.SetAsLastSibling();
+        transform.SetAsLastSibling();
 
         var img = gameObject.GetComponentInChildren<RawImage>();
         img.texture = texture;

@@ -82,6 +82,7 @@ public class MediaTests
         rect.anchoredPosition -= new Vector2(0, 400);
 
         TestHost.Click("ListBackButton");
+        EngineHost.Step(0.2f);
         Assert.Equal(1280, slide.offsetMin.x);
         Assert.Empty(List().Names);
 
@@ -234,6 +235,9 @@ public class MediaTests
     {
         OpenFromControl("online");
         Assert.True(TestHost.Find("TFCardVideoWrapper").activeSelf);
+        // Hidden and shown again, the browser still hears the card.
+        TestHost.Find("HDMediaBrowser").SetActive(false);
+        TestHost.Find("HDMediaBrowser").SetActive(true);
         Drone.Command("card offline");
         Until(() => !TestHost.Find("TFCardVideoWrapper").activeSelf && !TestHost.Find("TFCardImageWrapper").activeSelf);
         Drone.Command("card online");
