@@ -136,6 +136,8 @@ public static partial class Scenes
         Component controller = prefab.AddComponent(type);
         Fill(controller, prefab.transform, true);
         Set(controller, "toastPrefab", ToastPrefab());
+        // The control scene a lost link reloads, for the screens that do not pass theirs.
+        Set(controller, "controlScene", EngineHost.ActiveScene);
         Set(controller, "leftJoystickPostion", new Vector2(-440, -160));
         Set(controller, "rightJoystickPostion", new Vector3(440, -160, 0));
         return prefab;

@@ -338,7 +338,7 @@ public class Helicopter_SYSAREN_Controller : ProtocolController
             {
                 Debug.Log("Error 重新连接");
                 remoteDevice.CreateClient();
-                Application.LoadLevel("sadsad");
+                Application.LoadLevel(controlScene);
             }
         });
 
@@ -666,6 +666,17 @@ public class Helicopter_SYSAREN_Controller : ProtocolController
         pocketSphinx.Stop();
     }
 
+    // The device outlives the scene, so the listeners Start added to it go with this controller.
+    void OnDestroy()
+    {
+        remoteDevice.onTakePhoto.RemoveAllListeners();
+        remoteDevice.onConnect.RemoveAllListeners();
+        remoteDevice.onError.RemoveAllListeners();
+        remoteDevice.onReceive.RemoveAllListeners();
+        remoteDevice.onVerifyDevcie.RemoveAllListeners();
+        dataClient.m_OnRecvEvent.RemoveAllListeners();
+    }
+
     public void OnNetworkStateChanged()
     {
     }
@@ -682,7 +693,7 @@ public class Helicopter_SYSAREN_Controller : ProtocolController
             Debug.Log("退到后台停止播放");
             rtPlayControl.StopRTPlay();
             // Losing focus stops only no-card recording; card recording is left to the device.
-            if (recording)
+            if (recording && !recodingGroup.GetComponent<RecordGroup>().isCardRecord)
             {
                 recording = false;
                 remoteDevice.StopNoCardRecord(); 
@@ -1062,7 +1073,6 @@ public class Helicopter_SYSAREN_Controller : ProtocolController
                     var t = gb.GetComponent<Toast>();
                     gb.GetComponentInChildren<Text>().text = I18n.Instance.s("SDCSuc");
                     t.Show(1);
-                    Toast.ShowToast(I18n.Instance.s("SDCSuc"), 1);
                 }
                 else
                 {
@@ -1119,10 +1129,9 @@ public class Helicopter_SYSAREN_Controller : ProtocolController
                     else
                     {
                         ShowToast("错误: " + msg.args[1]);
+                        return;
                     }
 
-                    // The recording group is shown whether or not the start succeeded. The counter
-                    // loop only runs while recording is true.
                     recodingGroup.SetActive(true);
                     recodingGroup.GetComponent<RecordGroup>().StartRecord();
                     StartCoroutine(RecordingCounter());

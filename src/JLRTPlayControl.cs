@@ -90,6 +90,8 @@ public class JLRTPlayControl : MonoBehaviour
         {
             JLRemoteDevice.GetInstance().onConnect.RemoveListener(StartRTPlay);
         }
+        // A request still on its way is answered to no one: the controller went with this view.
+        onRTStreamOpened.RemoveAllListeners();
         StopRTPlay();
     }
 

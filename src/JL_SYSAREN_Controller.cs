@@ -207,7 +207,7 @@ public class JL_SYSAREN_Controller : ProtocolController
             {
                 Debug.Log("Error 重新连接");
                 this.remoteDevice.CreateClient();
-                Application.LoadLevel("sadsad");
+                Application.LoadLevel(controlScene);
             }
         });
         //接收网络数据
@@ -547,6 +547,18 @@ public class JL_SYSAREN_Controller : ProtocolController
         pocketSphinx.onResult.RemoveListener(OnSphinxResult);
         pocketSphinx.Stop();
     }
+    /// <summary>
+    /// The device outlives the scene, so the listeners Start added to it go with this controller.
+    /// </summary>
+    void OnDestroy()
+    {
+        remoteDevice.onTakePhoto.RemoveAllListeners();
+        remoteDevice.onConnect.RemoveAllListeners();
+        remoteDevice.onError.RemoveAllListeners();
+        remoteDevice.onReceive.RemoveAllListeners();
+        remoteDevice.onVerifyDevcie.RemoveAllListeners();
+        dataClient.m_OnRecvEvent.RemoveListener(OnRecvEvnet);
+    }
     public void OnNetworkStateChanged()
     {
 
@@ -569,7 +581,7 @@ public class JL_SYSAREN_Controller : ProtocolController
             //终止
             Debug.Log("退到后台停止播放");
             rtPlayControl.StopRTPlay();
-            if (recording)
+            if (recording && !recodingGroup.GetComponent<RecordGroup>().isCardRecord)
             {
                 recording = false;
                 remoteDevice.StopNoCardRecord();
@@ -924,11 +936,6 @@ public class JL_SYSAREN_Controller : ProtocolController
                 if (msg.args[0].Equals(JLCommon.ARGS_TAKE_PHOTO_SUCCESS))
                 {
                     ShowToast(I18n.Instance.s("SDCSuc"));
-                    GameObject g = Instantiate(toastPrefab);
-                    Toast t = g.GetComponent<Toast>();
-                    g.GetComponentInChildren<Text>().text = I18n.Instance.s("SDCSuc");
-                    t.Show(1);
-                    Toast.ShowToast(I18n.Instance.s("SDCSuc"), 1);
                 }
                 else
                 {
@@ -1008,8 +1015,8 @@ public class JL_SYSAREN_Controller : ProtocolController
                     else
                     {
                         ShowToast("错误: " + msg.args[1]);
+                        return;
                     }
-                    // The recording UI is shown even when starting failed.
                     this.recodingGroup.SetActive(true);
                     this.recodingGroup.GetComponent<RecordGroup>().StartRecord();
                     StartCoroutine(RecordingCounter());

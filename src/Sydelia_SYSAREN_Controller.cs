@@ -432,7 +432,7 @@ public class Sydelia_SYSAREN_Controller : ProtocolController
             {
                 Debug.Log("Error 重新连接");
                 remoteDevice.CreateClient();
-                Application.LoadLevel("sadsad");
+                Application.LoadLevel(controlScene);
             }
         });
 
@@ -812,6 +812,19 @@ public class Sydelia_SYSAREN_Controller : ProtocolController
         pocketSphinx.onParticalResult.RemoveListener(this.OnSphinxParticalResult);
         pocketSphinx.onResult.RemoveListener(this.OnSphinxResult);
         pocketSphinx.Stop();
+    }
+
+    /// <summary>
+    /// The device outlives the scene, so the listeners Start added to it go with this controller.
+    /// </summary>
+    private void OnDestroy()
+    {
+        remoteDevice.onTakePhoto.RemoveAllListeners();
+        remoteDevice.onConnect.RemoveAllListeners();
+        remoteDevice.onError.RemoveAllListeners();
+        remoteDevice.onReceive.RemoveAllListeners();
+        remoteDevice.onVerifyDevcie.RemoveAllListeners();
+        this.dataClient.m_OnRecvEvent.RemoveAllListeners();
     }
 
     public void OnNetworkStateChanged()
@@ -1209,7 +1222,6 @@ public class Sydelia_SYSAREN_Controller : ProtocolController
 
                     t.GetComponentInChildren<Text>().text = I18n.Instance.s("SDCSuc");
                     to.Show(1f);
-                    Toast.ShowToast(I18n.Instance.s("SDCSuc"), 1f);
                 }
                 else
                 {

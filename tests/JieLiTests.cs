@@ -82,12 +82,22 @@ public class JieLiTests : IDisposable
             Assert.Single(UnityEngine.Object.FindObjectsOfType<JLRemoteDevice>());
             Assert.Single(UnityEngine.Object.FindObjectsOfType<ProtocolController>());
             Assert.Single(UnityEngine.Object.FindObjectsOfType<JLRTPlayControl>());
-        }
 
-        Connect("ControlController");
-        Drone.Command("drop");
-        Assert.True(Until(() => EngineHost.Dump().Contains("请靠近飞行器")));
-        Assert.True(Until(() => JLRemoteDevice.isVerified && Device.isConnected));
+            // A lost link on the drone's WiFi reconnects and loads the control scene again, whose
+            // controller alone hears the device.
+            for (int drop = 0; drop < 2; drop++)
+            {
+                ProtocolController controller = UnityEngine.Object.FindObjectOfType<ProtocolController>();
+                output = TestHost.Capture(() =>
+                {
+                    Drone.Command("drop");
+                    Assert.True(Until(() => UnityEngine.Object.FindObjectOfType<ProtocolController>() != controller
+                        && JLRemoteDevice.isVerified && Device.isConnected), screen);
+                });
+                Assert.Single(System.Text.RegularExpressions.Regex.Matches(output, "Error 重新连接"));
+                Assert.Contains("Scene: Control", output);
+            }
+        }
 
         Drone.HeldByOtherPhone = true;
         TestHost.Load("Control", "YD-1234", "ControlController");
