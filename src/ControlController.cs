@@ -143,14 +143,14 @@ public class ControlController : MonoBehaviour
         nativeHelper.onNetWorkStateChanged.AddListener(OnNetworkStateChanged);
         HideWifiWarnningDialog();
 
-        HardwardType type = DetectHardware();
-        SwitchHardware(type);
-        Connect(type);
-       
         if (isDefaultHide)
         {
             PlayerPrefs.SetInt("hide_control", 1);
         }
+        HardwardType type = DetectHardware();
+        SwitchHardware(type);
+        Connect(type);
+       
         var hide = PlayerPrefs.GetInt("hide_control");
         Debug.Log("hide = " + hide);
         if (hide == 1)
@@ -319,6 +319,16 @@ public class ControlController : MonoBehaviour
     {
         NotificationCenter.Instance.RemoveObserver("Message");
         GetComponent<NativeHelper>().onNetWorkStateChanged.RemoveAllListeners();
+        // OnEnable adds the buttons' listeners again.
+        foreach (Button button in new Button[] { photoButton, recordButton, takeOffButton, landButton, turnOutButton,
+            stopButton, staticHeightButton, gravityButton, moreButton, revButton, vrButton, noHeadButton, gyroscopeButton,
+            speedButton, sizeModeButton, drawingButton, voiceButton, returnButton })
+        {
+            if (button)
+            {
+                button.onClick.RemoveAllListeners();
+            }
+        }
     }
 
     void OnApplicationFocus(bool focus)
@@ -329,6 +339,7 @@ public class ControlController : MonoBehaviour
             DetectHardware();
             if (App.hardware != HardwardType.None)
             {
+                SwitchHardware(App.hardware);
                 Connect(App.hardware);
             }
         }
@@ -396,6 +407,14 @@ public class ControlController : MonoBehaviour
             if (JLRemoteDevice.GetInstance() == null)
             {
                 var deviceObj = Instantiate(jieLiDeviceObj);
+            }
+
+            // The other chip's controller and live view go with its device.
+            if (protocolController is Realtek_SYSAREN_Controller)
+            {
+                Destroy(((Realtek_SYSAREN_Controller)protocolController).rtPlayControl.gameObject);
+                Destroy(protocolController.gameObject);
+                protocolController = null;
             }
 
             if (protocolController == null)
@@ -466,6 +485,13 @@ public class ControlController : MonoBehaviour
             if (RealtekRemoteDevice.GetInstance() == null)
             {
                 var deviceObj = Instantiate(realtekDeviceObj);
+            }
+
+            if (protocolController is JL_SYSAREN_Controller)
+            {
+                Destroy(((JL_SYSAREN_Controller)protocolController).rtPlayControl.gameObject);
+                Destroy(protocolController.gameObject);
+                protocolController = null;
             }
 
             if (protocolController == null)
@@ -596,6 +622,7 @@ public class ControlController : MonoBehaviour
         }
         else if (type == HardwardType.Realtek)
         {
+            SwitchHardware(type);
             StartCoroutine(ReConnectRealteck());
         }
     }

@@ -148,18 +148,18 @@ public class DortatraControlController : MonoBehaviour
 
         HideWifiWarnningDialog();
 
-        // Order matters: DetectHardware sets App.hardware, SwitchHardware must create the
-        // controller and device before Connect uses them.
-        HardwardType type = DetectHardware();
-        SwitchHardware(type);
-        Connect(type);
-
         // A default-hide build forces the saved choice to hidden on every enable, overriding what
         // the user last picked.
         if (isDefaultHide)
         {
             PlayerPrefs.SetInt("hide_control", 1);
         }
+
+        // Order matters: DetectHardware sets App.hardware, SwitchHardware must create the
+        // controller and device before Connect uses them.
+        HardwardType type = DetectHardware();
+        SwitchHardware(type);
+        Connect(type);
 
         //handle views visibility
         int h = PlayerPrefs.GetInt("hide_control");
@@ -184,8 +184,7 @@ public class DortatraControlController : MonoBehaviour
         // menu is closed.
         moreMenuGroup.SetActive(isShowMore);
 
-        // Listeners are added on every enable and never removed in OnDisable, so each re-enable
-        // adds another call per click.
+        // Listeners are added on every enable; OnDisable removes them.
         photoButton.onClick.AddListener(() =>
         {
             if (protocolController != null)
@@ -346,6 +345,15 @@ public class DortatraControlController : MonoBehaviour
         // Removes every "Message" observer by name, including ones other objects registered.
         NotificationCenter.Instance.RemoveObserver("Message");
         GetComponent<NativeHelper>().onNetWorkStateChanged.RemoveAllListeners();
+        foreach (Button button in new Button[] { photoButton, recordButton, takeOffButton, landButton, turnOutButton,
+            stopButton, staticHeightButton, gravityButton, moreButton, revButton, vrButton, noHeadButton, gyroscopeButton,
+            speedButton, sizeModeButton, drawingButton, voiceButton, returnButton })
+        {
+            if (button)
+            {
+                button.onClick.RemoveAllListeners();
+            }
+        }
     }
 
     /// <summary>
@@ -360,6 +368,7 @@ public class DortatraControlController : MonoBehaviour
             DetectHardware();
             if (App.hardware != HardwardType.None)
             {
+                SwitchHardware(App.hardware);
                 Connect(App.hardware);
             }
         }
@@ -378,7 +387,11 @@ public class DortatraControlController : MonoBehaviour
             }
         }
         // Polled every frame; a state matching none of the three constants leaves the previous
-        // sprite in place.
+        // sprite in place. A Realtek drone has no JieLi device.
+        if (JLRemoteDevice.GetInstance() == null)
+        {
+            return;
+        }
         if (JLRemoteDevice.GetInstance().sdCardState.Equals(JLCommon.ARGS_SDCARD_ONLINE))
         {
             TFStateImg.sprite = TFOnSP;
@@ -449,8 +462,14 @@ public class DortatraControlController : MonoBehaviour
             {
                 GameObject dev = GameObject.Instantiate(jieLiDeviceObj);
             }
-            // The controller and video view are built only once per screen; a later call with a
-            // different type leaves the existing controller in place.
+            // The controller and video view are built once per chip: the other chip's go with its
+            // device.
+            if (protocolController is Realtek_SYSAREN_Controller)
+            {
+                Destroy(((Realtek_SYSAREN_Controller)protocolController).rtPlayControl.gameObject);
+                Destroy(protocolController.gameObject);
+                protocolController = null;
+            }
             if (protocolController == null)
             {
                 GameObject controlObj = GameObject.Instantiate(jieLiProtocolObj);
@@ -518,6 +537,12 @@ public class DortatraControlController : MonoBehaviour
             if (RealtekRemoteDevice.GetInstance() == null)
             {
                 GameObject dev = GameObject.Instantiate(realtekDeviceObj);
+            }
+            if (protocolController is Sydelia_SYSAREN_Controller)
+            {
+                Destroy(((Sydelia_SYSAREN_Controller)protocolController).rtPlayControl.gameObject);
+                Destroy(protocolController.gameObject);
+                protocolController = null;
             }
             if (protocolController == null)
             {
@@ -657,6 +682,7 @@ public class DortatraControlController : MonoBehaviour
         else if (type == HardwardType.Realtek)
         {
             //Realtek要主动重连一次，会导致视频闪烁
+            SwitchHardware(type);
             StartCoroutine(ReConnectRealteck());
         }
     }

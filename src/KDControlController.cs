@@ -162,16 +162,16 @@ public class KDControlController : MonoBehaviour
 
 		HideWifiWarnningDialog();
 
+		// When isDefaultHide is set, this overwrites the user's saved choice on every enable.
+		if(isDefaultHide){
+			PlayerPrefs.SetInt("hide_control", 1);
+		}
+
 		// Order matters. DetectHardware sets App.hardware, and SwitchHardware creates the device
 		// singleton and the controller before Connect uses them.
 		HardwardType type = DetectHardware();
 		SwitchHardware(type);
 		Connect(type);
-
-		// When isDefaultHide is set, this overwrites the user's saved choice on every enable.
-		if(isDefaultHide){
-			PlayerPrefs.SetInt("hide_control", 1);
-		}
 
 		// GetInt returns 0 for a missing key, so the controls are shown on first run.
 		int hide = PlayerPrefs.GetInt("hide_control");
@@ -321,6 +321,14 @@ public class KDControlController : MonoBehaviour
 		// components.
 		NotificationCenter.Instance.RemoveObserver("Message");
         GetComponent<NativeHelper>().onNetWorkStateChanged.RemoveAllListeners();
+		// OnEnable adds the buttons' listeners again.
+		foreach(Button button in new Button[] { photoButton, recordButton, takeOffButton, landButton, turnOutButton,
+			stopButton, staticHeightButton, gravityButton, moreButton, revButton, vrButton, noHeadButton, gyroscopeButton,
+			speedButton, sizeModeButton, drawingButton, voiceButton, returnButton }){
+			if(button){
+				button.onClick.RemoveAllListeners();
+			}
+		}
     }
 
 	void OnApplicationFocus(bool focus) {
@@ -329,6 +337,7 @@ public class KDControlController : MonoBehaviour
 			// DetectHardware updates App.hardware itself, so its return value is not needed here.
 			DetectHardware();
 			if(App.hardware != HardwardType.None){
+				SwitchHardware(App.hardware);
                 Connect(App.hardware);
 			}
 		}
@@ -388,8 +397,13 @@ public class KDControlController : MonoBehaviour
 			}
 
 			// The controller and live view are created only while protocolController is null. A
-			// later call with a different type destroys the other device but keeps the controller
-			// that already exists.
+			// later call with a different type destroys the other device with its controller and
+			// live view.
+			if(protocolController is Realtek_SYSAREN_Controller){
+				Destroy(((Realtek_SYSAREN_Controller)protocolController).rtPlayControl.gameObject);
+				Destroy(protocolController.gameObject);
+				protocolController = null;
+			}
 			if(protocolController == null){
 				GameObject controllerObj = GameObject.Instantiate(jieLiProtocolObj);
 				JL_SYSAREN_Controller controller = controllerObj.GetComponent<JL_SYSAREN_Controller>();
@@ -450,6 +464,11 @@ public class KDControlController : MonoBehaviour
 			}
 			if(RealtekRemoteDevice.GetInstance() == null){
 				GameObject deviceObj = GameObject.Instantiate(realtekDeviceObj);
+			}
+			if(protocolController is JL_SYSAREN_Controller){
+				Destroy(((JL_SYSAREN_Controller)protocolController).rtPlayControl.gameObject);
+				Destroy(protocolController.gameObject);
+				protocolController = null;
 			}
 
 			if(protocolController == null){
@@ -567,8 +586,9 @@ public class KDControlController : MonoBehaviour
 			SwitchHardware(type);
 			Connect(type);
 		}else if(type == HardwardType.Realtek) {
-			// The Realtek branch does not run SwitchHardware or Connect. It only reconnects the
-			// existing controller after the delay.
+			// The Realtek branch builds the Realtek stack but does not run Connect. It reconnects
+			// the controller after the delay.
+			SwitchHardware(type);
 			StartCoroutine(ReConnectRealteck());
 		}
 	}

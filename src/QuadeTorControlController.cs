@@ -288,6 +288,13 @@ public class QuadeTorControlController : MonoBehaviour {
         // Paired with OnEnable; otherwise re-enabling the screen would add duplicate listeners.
         NotificationCenter.Instance.RemoveObserver("Message");
         GetComponent<NativeHelper>().onNetWorkStateChanged.RemoveAllListeners();
+        foreach (Button button in new Button[] { photoButton, recordButton, takeOffButton, landButton, turnOutButton,
+            stopButton, staticHeightButton, gravityButton, moreButton, revButton, vrButton, noHeadButton, gyroscopeButton,
+            speedButton, sizeModeButton, drawingButton, voiceButton, returnButton }) {
+            if (button) {
+                button.onClick.RemoveAllListeners();
+            }
+        }
     }
 
     void OnApplicationFocus(bool focus) {
@@ -297,6 +304,7 @@ public class QuadeTorControlController : MonoBehaviour {
             // while away.
             DetectHardware();
             if (HardwardType.None != App.hardware) {
+                SwitchHardware(App.hardware);
                 Connect(App.hardware);
             }
         }
@@ -354,8 +362,13 @@ public class QuadeTorControlController : MonoBehaviour {
             if (null == JLRemoteDevice.GetInstance()) {
                 GameObject JLDeviceObj = Instantiate(jieLiDeviceObj);
             }
-            // The protocol controller is built only once; after that, switching chipset keeps the
-            // first controller that was made.
+            // The protocol controller is built once per chipset; switching chipset destroys the
+            // other one's controller and video view.
+            if (protocolController is Realtek_SYSAREN_Controller) {
+                Destroy(((Realtek_SYSAREN_Controller)protocolController).rtPlayControl.gameObject);
+                Destroy(protocolController.gameObject);
+                protocolController = null;
+            }
             if(null == protocolController) {
                 GameObject JLprotocolObj = Instantiate(jieLiProtocolObj);
                 Helicopter_SYSAREN_Controller xySdkController = JLprotocolObj.GetComponent<Helicopter_SYSAREN_Controller>();
@@ -392,6 +405,11 @@ public class QuadeTorControlController : MonoBehaviour {
             }
             if (null == RealtekRemoteDevice.GetInstance()) {
                 GameObject realtekDeviceObj1 = Instantiate(realtekDeviceObj);
+            }
+            if (protocolController is Helicopter_SYSAREN_Controller) {
+                Destroy(((Helicopter_SYSAREN_Controller)protocolController).rtPlayControl.gameObject);
+                Destroy(protocolController.gameObject);
+                protocolController = null;
             }
             if(null == protocolController) {
                 GameObject realtekprotocolObj1 = Instantiate(realtekprotocolObj);

@@ -167,8 +167,8 @@ public class jhControlController : MonoBehaviour
 
     void OnEnable()
     {
-        // These listeners are added on every enable, and OnDisable does not remove them. Each
-        // disable and enable cycle therefore adds one more call per toggle.
+        // These listeners are added on every enable, and OnDisable removes them, as it does the
+        // buttons' listeners below.
         box1.m_OnValueChanged.AddListener((bool value) => { OnHandModelValueChange(value); });
         box2.m_OnValueChanged.AddListener((bool value) => { OnRevValueChange(value); });
         box3.m_OnValueChanged.AddListener((bool value) => { OnStaticHeightValueChange(value); });
@@ -382,6 +382,20 @@ public class jhControlController : MonoBehaviour
         NotificationCenter.Instance.RemoveObserver("Message");
 
         GetComponent<NativeHelper>().onNetWorkStateChanged.RemoveAllListeners();
+
+        foreach (checkBox box in new checkBox[] { box1, box2, box3, box4 })
+        {
+            box.m_OnValueChanged.RemoveAllListeners();
+        }
+        foreach (Button button in new Button[] { photoButton, recordButton, takeOffButton, landButton, turnOutButton,
+            stopButton, staticHeightButton, gravityButton, moreButton, revButton, vrButton, noHeadButton, gyroscopeButton,
+            speedButton, sizeModeButton, drawingButton, voiceButton, returnButton })
+        {
+            if (button)
+            {
+                button.onClick.RemoveAllListeners();
+            }
+        }
     }
 
     /// <summary>
@@ -397,6 +411,7 @@ public class jhControlController : MonoBehaviour
             DetectHardware();
             if (App.hardware != HardwardType.None)
             {
+                SwitchHardware(App.hardware);
                 Connect(App.hardware);
             }
         }
@@ -472,8 +487,8 @@ public class jhControlController : MonoBehaviour
 
     /// <summary>
     /// Tears down the other vendor's device singleton, then builds this vendor's device, controller
-    /// and live view. The controller is created only once, so a later call with the other type
-    /// keeps the old controller.
+    /// and live view. The controller is created once per vendor: a later call with the other type
+    /// destroys the old controller and its live view first.
     /// </summary>
     void SwitchHardware(HardwardType type)
     {
@@ -487,6 +502,13 @@ public class jhControlController : MonoBehaviour
             if (JLRemoteDevice.GetInstance() == null)
             {
                 GameObject device = Object.Instantiate(jieLiDeviceObj);
+            }
+
+            if (protocolController is Realtek_SYSAREN_Controller)
+            {
+                Destroy(((Realtek_SYSAREN_Controller)protocolController).rtPlayControl.gameObject);
+                Destroy(protocolController.gameObject);
+                protocolController = null;
             }
 
             if (protocolController == null)
@@ -569,6 +591,13 @@ public class jhControlController : MonoBehaviour
             if (RealtekRemoteDevice.GetInstance() == null)
             {
                 GameObject device = Object.Instantiate(realtekDeviceObj);
+            }
+
+            if (protocolController is jh_SYSAREN_Controller)
+            {
+                Destroy(((jh_SYSAREN_Controller)protocolController).rtPlayControl.gameObject);
+                Destroy(protocolController.gameObject);
+                protocolController = null;
             }
 
             if (protocolController == null)
@@ -710,8 +739,8 @@ public class jhControlController : MonoBehaviour
     #region CallBack
 
     /// <summary>
-    /// JieLi rebuilds the stack and reconnects immediately. Realtek defers the work to the delayed
-    /// coroutine.
+    /// JieLi rebuilds the stack and reconnects immediately. Realtek builds its stack and defers the
+    /// reconnect to the delayed coroutine.
     /// </summary>
     public void OnNetworkStateChanged()
     {
@@ -730,6 +759,7 @@ public class jhControlController : MonoBehaviour
         }
         else if (currentHardware == HardwardType.Realtek)
         {
+            SwitchHardware(currentHardware);
             StartCoroutine(ReConnectRealteck());
         }
     }

@@ -258,6 +258,9 @@ public class FlightTests : IDisposable
     public void ControlsOnScreen(string screen)
     {
         Start(screen);
+        // Disabled and enabled again, the screen answers each touch once.
+        TestHost.Find(screen).SetActive(false);
+        TestHost.Find(screen).SetActive(true);
         TestHost.Click("moreButton");
         Assert.True(Shown("moreMenuGroup"));
         // QuadeTor's More menu leaves the ELE bar.

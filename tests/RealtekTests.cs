@@ -97,6 +97,38 @@ public class RealtekTests : IDisposable
         Assert.Null(JLRemoteDevice.GetInstance());
         Assert.NotNull(TestHost.Find("Realtek_SYSAREN_Controller(Clone)").GetComponent<Realtek_SYSAREN_Controller>());
         Assert.NotNull(TestHost.Find("RealtekRTView(Clone)").GetComponent<RealtekRTPlayControl>());
+        Assert.DoesNotContain("Exception", Log);
+    }
+
+    // The phone moves between the drone's Realtek and JieLi WiFi: the screen builds the other
+    // chip's device, controller and live view in place of the first's, also when the app was in
+    // the background and heard no WiFi change.
+    [Theory, MemberData(nameof(Screens))]
+    public void ChangingChipBuildsTheOtherStack(string screen)
+    {
+        Load(screen);
+        Assert.True(Until(() => Log.Contains("设置时间:")));
+        PhoneNative.JoinWifi("YD-1234");
+        Assert.True(Until(() => JLRemoteDevice.isVerified));
+        Assert.IsNotType<Realtek_SYSAREN_Controller>(Assert.Single(UnityEngine.Object.FindObjectsOfType<ProtocolController>()));
+        Assert.Empty(UnityEngine.Object.FindObjectsOfType<RealtekRTPlayControl>());
+
+        PhoneNative.JoinWifi("ipcam-1234");
+        EngineHost.Step(0.1f);
+        Assert.IsType<Realtek_SYSAREN_Controller>(Assert.Single(UnityEngine.Object.FindObjectsOfType<ProtocolController>()));
+        Assert.Empty(UnityEngine.Object.FindObjectsOfType<JLRTPlayControl>());
+        TestHost.Click("photoButton");
+        Assert.True(Until(() => Log.Contains("drone: realtek /photo -> 200") && Shown(I18n.Instance.s("takephotoSuccess"))));
+
+        EngineHost.Focus(false);
+        NativeHelper native = TestHost.Find(screen).GetComponent<NativeHelper>();
+        native.enabled = false;
+        PhoneNative.JoinWifi("YD-1234");
+        native.enabled = true;
+        EngineHost.Focus(true);
+        Assert.True(Until(() => JLRemoteDevice.isVerified));
+        Assert.IsNotType<Realtek_SYSAREN_Controller>(Assert.Single(UnityEngine.Object.FindObjectsOfType<ProtocolController>()));
+        Assert.DoesNotContain("Exception", Log);
     }
 
     [Fact]
