@@ -406,7 +406,7 @@ public class ControlController : MonoBehaviour
 
             if (JLRemoteDevice.GetInstance() == null)
             {
-                var deviceObj = Instantiate(jieLiDeviceObj);
+                Instantiate(jieLiDeviceObj);
             }
 
             // The other chip's controller and live view go with its device.
@@ -484,7 +484,7 @@ public class ControlController : MonoBehaviour
 
             if (RealtekRemoteDevice.GetInstance() == null)
             {
-                var deviceObj = Instantiate(realtekDeviceObj);
+                Instantiate(realtekDeviceObj);
             }
 
             if (protocolController is JL_SYSAREN_Controller)
@@ -708,7 +708,6 @@ public class ControlController : MonoBehaviour
     public void HideViews()
     {
 
-        var hide = PlayerPrefs.GetInt("hide_control");
         if (!controlWrapper.gameObject.activeSelf)
         {
            
@@ -725,7 +724,6 @@ public class ControlController : MonoBehaviour
 
     public void ShowViews()
     {
-        var hide = PlayerPrefs.GetInt("hide_control");
         if (!controlWrapper.gameObject.activeSelf)
         {
             topBarGroup.alpha = 1;

@@ -460,7 +460,7 @@ public class DortatraControlController : MonoBehaviour
             // is not kept.
             if (JLRemoteDevice.GetInstance() == null)
             {
-                GameObject dev = GameObject.Instantiate(jieLiDeviceObj);
+                GameObject.Instantiate(jieLiDeviceObj);
             }
             // The controller and video view are built once per chip: the other chip's go with its
             // device.
@@ -536,7 +536,7 @@ public class DortatraControlController : MonoBehaviour
             }
             if (RealtekRemoteDevice.GetInstance() == null)
             {
-                GameObject dev = GameObject.Instantiate(realtekDeviceObj);
+                GameObject.Instantiate(realtekDeviceObj);
             }
             if (protocolController is Sydelia_SYSAREN_Controller)
             {

@@ -393,7 +393,7 @@ public class KDControlController : MonoBehaviour
 				RealtekRemoteDevice.GetInstance().Destroy();
 			}
 			if(JLRemoteDevice.GetInstance() == null){
-				GameObject deviceObj = GameObject.Instantiate(jieLiDeviceObj);
+				GameObject.Instantiate(jieLiDeviceObj);
 			}
 
 			// The controller and live view are created only while protocolController is null. A
@@ -463,7 +463,7 @@ public class KDControlController : MonoBehaviour
 				JLRemoteDevice.GetInstance().Destroy();
 			}
 			if(RealtekRemoteDevice.GetInstance() == null){
-				GameObject deviceObj = GameObject.Instantiate(realtekDeviceObj);
+				GameObject.Instantiate(realtekDeviceObj);
 			}
 			if(protocolController is JL_SYSAREN_Controller){
 				Destroy(((JL_SYSAREN_Controller)protocolController).rtPlayControl.gameObject);
@@ -656,7 +656,6 @@ public class KDControlController : MonoBehaviour
 	}
 
 	public void HideViews() {
-		int hide = PlayerPrefs.GetInt("hide_control");
 			// The top bar and border are hidden only while the control wrapper is inactive. When
 			// the controls are visible, this does nothing.
 			if(!controlWrapper.gameObject.activeSelf){
@@ -673,7 +672,6 @@ public class KDControlController : MonoBehaviour
 	}
 
 	public void ShowViews() {
-		int hide = PlayerPrefs.GetInt("hide_control");
 			if(!controlWrapper.gameObject.activeSelf){
 				topBarGroup.alpha = 1.0f;
 				borderGroup.alpha = 1.0f;

@@ -360,7 +360,7 @@ public class QuadeTorControlController : MonoBehaviour {
                 RealtekRemoteDevice.GetInstance().Destroy();
             }
             if (null == JLRemoteDevice.GetInstance()) {
-                GameObject JLDeviceObj = Instantiate(jieLiDeviceObj);
+                Instantiate(jieLiDeviceObj);
             }
             // The protocol controller is built once per chipset; switching chipset destroys the
             // other one's controller and video view.
@@ -404,7 +404,7 @@ public class QuadeTorControlController : MonoBehaviour {
                 JLRemoteDevice.GetInstance().Destroy();
             }
             if (null == RealtekRemoteDevice.GetInstance()) {
-                GameObject realtekDeviceObj1 = Instantiate(realtekDeviceObj);
+                Instantiate(realtekDeviceObj);
             }
             if (protocolController is Helicopter_SYSAREN_Controller) {
                 Destroy(((Helicopter_SYSAREN_Controller)protocolController).rtPlayControl.gameObject);
@@ -574,7 +574,6 @@ public class QuadeTorControlController : MonoBehaviour {
 
 
     public void HideViews() {
-        int hide = PlayerPrefs.GetInt("hide_control");
         // Does nothing while the control panel is visible, so the top bar only fades when the
         // panel is hidden.
         if (!controlWrapper.gameObject.activeSelf) {
@@ -590,7 +589,6 @@ public class QuadeTorControlController : MonoBehaviour {
     }
 
     public void ShowViews() {
-        int hide = PlayerPrefs.GetInt("hide_control");
         if (!controlWrapper.gameObject.activeSelf) {
             topBarGroup.alpha = 1;
             borderGroup.alpha = 1;

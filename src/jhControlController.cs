@@ -501,7 +501,7 @@ public class jhControlController : MonoBehaviour
 
             if (JLRemoteDevice.GetInstance() == null)
             {
-                GameObject device = Object.Instantiate(jieLiDeviceObj);
+                Object.Instantiate(jieLiDeviceObj);
             }
 
             if (protocolController is Realtek_SYSAREN_Controller)
@@ -590,7 +590,7 @@ public class jhControlController : MonoBehaviour
 
             if (RealtekRemoteDevice.GetInstance() == null)
             {
-                GameObject device = Object.Instantiate(realtekDeviceObj);
+                Object.Instantiate(realtekDeviceObj);
             }
 
             if (protocolController is jh_SYSAREN_Controller)
@@ -859,7 +859,6 @@ public class jhControlController : MonoBehaviour
     /// </summary>
     public void HideViews()
     {
-        var flag = PlayerPrefs.GetInt("hide_control");
 
         {
             if (!controlWrapper.gameObject.activeSelf)
@@ -883,7 +882,6 @@ public class jhControlController : MonoBehaviour
 
     public void ShowViews()
     {
-        var flag = PlayerPrefs.GetInt("hide_control");
 
         {
             if (!controlWrapper.gameObject.activeSelf)
