@@ -671,13 +671,11 @@ public class ControlController : MonoBehaviour
 
             if (protocolController is JL_SYSAREN_Controller)
             {
-                JL_SYSAREN_Controller controller = ((JL_SYSAREN_Controller)protocolController);
-                controller.pause = false;
+                protocolController.pause = false;
             }
             else if (protocolController is Realtek_SYSAREN_Controller)
             {
-                Realtek_SYSAREN_Controller controller = ((Realtek_SYSAREN_Controller)protocolController);
-                controller.pause = false;
+                protocolController.pause = false;
             }
         }
         else
@@ -689,13 +687,11 @@ public class ControlController : MonoBehaviour
 
             if (protocolController is JL_SYSAREN_Controller)
             {
-                JL_SYSAREN_Controller controller = ((JL_SYSAREN_Controller)protocolController);
-                controller.pause = true;
+                protocolController.pause = true;
             }
             else if (protocolController is Realtek_SYSAREN_Controller)
             {
-                Realtek_SYSAREN_Controller controller = ((Realtek_SYSAREN_Controller)protocolController);
-                controller.pause = false;
+                protocolController.pause = false;
             }
         }
 

@@ -736,13 +736,11 @@ public class DortatraControlController : MonoBehaviour
             // Showing controls resumes the stream for both controller types.
             if (protocolController is Sydelia_SYSAREN_Controller)
             {
-                Sydelia_SYSAREN_Controller prot = protocolController as Sydelia_SYSAREN_Controller;
-                prot.pause = false;
+                protocolController.pause = false;
             }
             else if (protocolController is Realtek_SYSAREN_Controller)
             {
-                Realtek_SYSAREN_Controller prot = protocolController as Realtek_SYSAREN_Controller;
-                prot.pause = false;
+                protocolController.pause = false;
             }
         }
         else
@@ -755,19 +753,17 @@ public class DortatraControlController : MonoBehaviour
             // Only the JieLi stream pauses while controls are hidden; Realtek keeps playing.
             if (protocolController is Sydelia_SYSAREN_Controller)
             {
-                Sydelia_SYSAREN_Controller prot = protocolController as Sydelia_SYSAREN_Controller;
-                prot.pause = true;
+                protocolController.pause = true;
             }
             else if (protocolController is Realtek_SYSAREN_Controller)
             {
-                Realtek_SYSAREN_Controller prot = protocolController as Realtek_SYSAREN_Controller;
-                prot.pause = false;
+                protocolController.pause = false;
             }
         }
 
         if (protocolController != null)
         {
-            protocolController.OnControlWrapperHide(PlayerPrefs.GetInt("hide_control") == 1 ? true : false);
+            protocolController.OnControlWrapperHide(PlayerPrefs.GetInt("hide_control") == 1);
         }
     }
 

@@ -627,11 +627,9 @@ public class KDControlController : MonoBehaviour
 			showHideButton.GetComponentInChildren<Text>().text = "On";
 
 			if(protocolController is JL_SYSAREN_Controller){
-				JL_SYSAREN_Controller protocol = protocolController as JL_SYSAREN_Controller;
-				protocol.pause = false;
+				protocolController.pause = false;
 			}else if(protocolController is Realtek_SYSAREN_Controller) {
-				Realtek_SYSAREN_Controller protocol = protocolController as Realtek_SYSAREN_Controller;
-				protocol.pause = false;
+				protocolController.pause = false;
 			}
         }else{
 			PlayerPrefs.SetInt("hide_control", 1);
@@ -643,15 +641,13 @@ public class KDControlController : MonoBehaviour
 
 
 			if(protocolController is JL_SYSAREN_Controller){
-				JL_SYSAREN_Controller protocol = protocolController as JL_SYSAREN_Controller;
-				protocol.pause = true;
+				protocolController.pause = true;
 			}else if(protocolController is Realtek_SYSAREN_Controller) {
-				Realtek_SYSAREN_Controller protocol = protocolController as Realtek_SYSAREN_Controller;
-				protocol.pause = false;
+				protocolController.pause = false;
 			}
 		}
 		if(protocolController != null){
-			protocolController.OnControlWrapperHide(PlayerPrefs.GetInt("hide_control") == 1 ? true : false);
+			protocolController.OnControlWrapperHide(PlayerPrefs.GetInt("hide_control") == 1);
 		}
 	}
 

@@ -552,8 +552,7 @@ public class QuadeTorControlController : MonoBehaviour {
             controlWrapper.gameObject.SetActive(true);
             showHideButton.GetComponentInChildren<Text>().text = "On";
             if (protocolController is Helicopter_SYSAREN_Controller) {
-                Helicopter_SYSAREN_Controller controller = protocolController as Helicopter_SYSAREN_Controller;
-                controller.pause = false;
+                protocolController.pause = false;
             }
         } else {
             PlayerPrefs.SetInt("hide_control", 1);
@@ -562,13 +561,12 @@ public class QuadeTorControlController : MonoBehaviour {
             hideCoroutine = StartCoroutine(ScheduleHideViews());
             showHideButton.GetComponentInChildren<Text>().text = "Off";
             if (protocolController is Helicopter_SYSAREN_Controller) {
-                Helicopter_SYSAREN_Controller controller = protocolController as Helicopter_SYSAREN_Controller;
-                controller.pause = true;
+                protocolController.pause = true;
             }
         }
         if (protocolController != null) {
             // Reads the value just written, so the controller receives the new hidden state.
-            protocolController.OnControlWrapperHide(PlayerPrefs.GetInt("hide_control") == 1 ? true : false);
+            protocolController.OnControlWrapperHide(PlayerPrefs.GetInt("hide_control") == 1);
         }
     }
 

@@ -119,8 +119,8 @@ public class jhControlController : MonoBehaviour
 
     public Canvas setView;
 
-    public byte HEAD = (byte)0x66;
-    public byte END = (byte)0x99;
+    public byte HEAD = 0x66;
+    public byte END = 0x99;
     public Button voiceStopButton;
     public CanvasGroup photoCanvas;
     public Button VRCloseButton;
@@ -819,13 +819,11 @@ public class jhControlController : MonoBehaviour
             showHideButton.GetComponentInChildren<Text>().text = "On";
             if (protocolController is jh_SYSAREN_Controller)
             {
-                jh_SYSAREN_Controller controller = protocolController as jh_SYSAREN_Controller;
-                controller.pause = false;
+                protocolController.pause = false;
             }
             else if (protocolController is Realtek_SYSAREN_Controller)
             {
-                Realtek_SYSAREN_Controller controller = protocolController as Realtek_SYSAREN_Controller;
-                controller.pause = false;
+                protocolController.pause = false;
             }
         }
         else
@@ -836,20 +834,18 @@ public class jhControlController : MonoBehaviour
             showHideButton.GetComponentInChildren<Text>().text = "Off";
             if (protocolController is jh_SYSAREN_Controller)
             {
-                jh_SYSAREN_Controller controller = protocolController as jh_SYSAREN_Controller;
-                controller.pause = true;
+                protocolController.pause = true;
             }
             else if (protocolController is Realtek_SYSAREN_Controller)
             {
-                Realtek_SYSAREN_Controller controller = protocolController as Realtek_SYSAREN_Controller;
                 // In the hide branch, the Realtek controller is set to pause false, unlike JieLi.
-                controller.pause = false;
+                protocolController.pause = false;
             }
         }
 
         if (protocolController != null)
         {
-            protocolController.OnControlWrapperHide(PlayerPrefs.GetInt("hide_control") == 1 ? true : false);
+            protocolController.OnControlWrapperHide(PlayerPrefs.GetInt("hide_control") == 1);
         }
     }
 
