@@ -3,8 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using Umeng;
 
-#if UNITY_IOS
-#endif
 using UnityEngine;
 using UnityEngine.UI;
 using LitJson;
@@ -710,9 +708,9 @@ public class ControlController : MonoBehaviour
             topBarGroup.alpha = 0;
             borderGroup.alpha = 0;
             var buttons = topBarGroup.GetComponentsInChildren<Button>();
-            foreach (var vb in buttons)
+            foreach (var btn in buttons)
             {
-                vb.interactable = false;
+                btn.interactable = false;
             }
         }
 
@@ -726,17 +724,17 @@ public class ControlController : MonoBehaviour
             borderGroup.alpha = 1;
             var buttons = topBarGroup.GetComponentsInChildren<Button>();
             
-            foreach (var vb in buttons)
+            foreach (var btn in buttons)
             {
 
                 //vr模式下，忽视绿色按钮
-                if (vb == showHideButton && protocolController != null && protocolController.vrMode)
+                if (btn == showHideButton && protocolController != null && protocolController.vrMode)
                 {
-                    vb.interactable = false;
+                    btn.interactable = false;
                 }
                 else
                 {
-                    vb.interactable = true;
+                    btn.interactable = true;
                 }
                 
             }

@@ -162,11 +162,11 @@ public class DortatraControlController : MonoBehaviour
         Connect(type);
 
         //handle views visibility
-        int h = PlayerPrefs.GetInt("hide_control");
-        Debug.Log("hide = " + h);
+        int hide = PlayerPrefs.GetInt("hide_control");
+        Debug.Log("hide = " + hide);
         // Hidden state keeps the top bar visible for 5 seconds, then fades it via
         // ScheduleHideViews.
-        if (h == 1)
+        if (hide == 1)
         {
             controlWrapper.alpha = 0;
             controlWrapper.gameObject.SetActive(false);

@@ -370,22 +370,22 @@ public class QuadeTorControlController : MonoBehaviour {
                 protocolController = null;
             }
             if(null == protocolController) {
-                GameObject JLprotocolObj = Instantiate(jieLiProtocolObj);
-                Helicopter_SYSAREN_Controller xySdkController = JLprotocolObj.GetComponent<Helicopter_SYSAREN_Controller>();
-                xySdkController.leftJoystick = leftJoystick;
-                xySdkController.rightJoystick = rightJoystick;
-                xySdkController.recodingGroup = recodingGroup;
-                protocolController = xySdkController;
-                GameObject JLRTViewObj = Instantiate(jieLiRTViewObj);
+                GameObject controllerObj = Instantiate(jieLiProtocolObj);
+                Helicopter_SYSAREN_Controller controller = controllerObj.GetComponent<Helicopter_SYSAREN_Controller>();
+                controller.leftJoystick = leftJoystick;
+                controller.rightJoystick = rightJoystick;
+                controller.recodingGroup = recodingGroup;
+                protocolController = controller;
+                GameObject rtViewObj = Instantiate(jieLiRTViewObj);
                 // Stretches the video view across the whole background: zero offsets fill the
                 // parent, and the scale is reset after SetParent.
-                JLRTViewObj.transform.SetParent(background);
-                RectTransform rt = JLRTViewObj.GetComponent<RectTransform>();
+                rtViewObj.transform.SetParent(background);
+                RectTransform rt = rtViewObj.GetComponent<RectTransform>();
                 rt.offsetMin = new Vector2(0, 0);
                 rt.offsetMax = new Vector2(0, 0);
                 rt.localScale = new Vector3(1, 1, 1);
-                xySdkController.rtPlayControl = JLRTViewObj.GetComponent<JLRTPlayControl>();
-                xySdkController.rtPlayControl.fpsText = fpsText;
+                controller.rtPlayControl = rtViewObj.GetComponent<JLRTPlayControl>();
+                controller.rtPlayControl.fpsText = fpsText;
                 usedTimeText.gameObject.SetActive(false);
                 delayText.gameObject.SetActive(false);
 
@@ -394,9 +394,9 @@ public class QuadeTorControlController : MonoBehaviour {
                 if (hide == 1) {
                     // Starts the JieLi video paused when the control panel was left hidden,
                     // matching OnHideControlButtonClick.
-                    xySdkController.pause = true;
+                    controller.pause = true;
                 } else {
-                    xySdkController.pause = false;
+                    controller.pause = false;
                 }
             }
         } else if (HardwardType.Realtek == type) {
@@ -412,22 +412,22 @@ public class QuadeTorControlController : MonoBehaviour {
                 protocolController = null;
             }
             if(null == protocolController) {
-                GameObject realtekprotocolObj1 = Instantiate(realtekprotocolObj);
-                Realtek_SYSAREN_Controller realtek_SYSAREN_Controller = realtekprotocolObj1.GetComponent<Realtek_SYSAREN_Controller>();
-                realtek_SYSAREN_Controller.leftJoystick = leftJoystick;
-                realtek_SYSAREN_Controller.rightJoystick = rightJoystick;
-                realtek_SYSAREN_Controller.recodingGroup = recodingGroup;
-                realtek_SYSAREN_Controller.usedTimeText = usedTimeText;
-                protocolController = realtek_SYSAREN_Controller;
-                GameObject realtekRTViewObj1 = Instantiate(realtekRTViewObj);
-                realtekRTViewObj1.transform.SetParent(background);
-                RectTransform rt = realtekRTViewObj1.GetComponent<RectTransform>();
+                GameObject controllerObj = Instantiate(realtekprotocolObj);
+                Realtek_SYSAREN_Controller controller = controllerObj.GetComponent<Realtek_SYSAREN_Controller>();
+                controller.leftJoystick = leftJoystick;
+                controller.rightJoystick = rightJoystick;
+                controller.recodingGroup = recodingGroup;
+                controller.usedTimeText = usedTimeText;
+                protocolController = controller;
+                GameObject rtViewObj = Instantiate(realtekRTViewObj);
+                rtViewObj.transform.SetParent(background);
+                RectTransform rt = rtViewObj.GetComponent<RectTransform>();
                 rt.offsetMin = new Vector2(0, 0);
                 rt.offsetMax = new Vector2(0, 0);
                 rt.localScale = new Vector3(1, 1, 1);
-                realtek_SYSAREN_Controller.rtPlayControl = realtekRTViewObj1.GetComponent<RealtekRTPlayControl>();
-                realtek_SYSAREN_Controller.rtPlayControl.fpsText = fpsText;
-                realtek_SYSAREN_Controller.rtPlayControl.delayText = delayText;
+                controller.rtPlayControl = rtViewObj.GetComponent<RealtekRTPlayControl>();
+                controller.rtPlayControl.fpsText = fpsText;
+                controller.rtPlayControl.delayText = delayText;
             }
         }
 
