@@ -247,7 +247,7 @@ public class Helicopter_SYSAREN_Controller : ProtocolController
 
         remoteDevice.onError.AddListener((error) =>
         {
-            Debug.Log("Kestrel client onError: " + error);
+            Debug.Log("Jie Li client onError: " + error);
         });
 
         remoteDevice.onReceive.AddListener((msg) =>
@@ -373,8 +373,6 @@ public class Helicopter_SYSAREN_Controller : ProtocolController
                 {
                     g_ISCLOUD = true;
                 }
-
-                bool follow = System.Convert.ToBoolean((sw >> 1) & mask);
             }
         });
 
@@ -1227,7 +1225,7 @@ public class Helicopter_SYSAREN_Controller : ProtocolController
         {
             if (c.gameObject != com.gameObject)
             {
-                return (T)c;
+                return c;
             }
         }
 

@@ -379,15 +379,15 @@ public class JL_SYSAREN_Controller : ProtocolController
 
             // Bit 0 of data[1] reports gimbal support and bit 1 reports recording. Gimbal support
             // is latched on and is never turned off again here.
-            byte action = data[1];
-            byte markb = 0x01;
-            bool is_cloud_able = Convert.ToBoolean(action & markb);
+            byte status = data[1];
+            byte mask = 0x01;
+            bool is_cloud_able = Convert.ToBoolean(status & mask);
             if (is_cloud_able && !g_ISCLOUD)
             {
                 g_ISCLOUD = true;
                 CLoudButton.gameObject.SetActive(g_ISCLOUD);
             }
-            bool is_rec = Convert.ToBoolean((action >> 1) & markb);
+            bool is_rec = Convert.ToBoolean((status >> 1) & mask);
             g_ISREC = is_rec;
         }
     }
@@ -1100,12 +1100,12 @@ public class JL_SYSAREN_Controller : ProtocolController
     /// </summary>
     public T GetComponentInChild<T>(Component com) where T : Component
     {
-        T[] transforms = com.GetComponentsInChildren<T>();
-        foreach (Component item in transforms)
+        T[] components = com.GetComponentsInChildren<T>();
+        foreach (T item in components)
         {
             if (item.gameObject != com.gameObject)
             {
-                return (T)item;
+                return item;
             }
         }
         return null;

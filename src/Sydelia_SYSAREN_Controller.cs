@@ -495,7 +495,6 @@ public class Sydelia_SYSAREN_Controller : ProtocolController
 
                     }
                 }
-                bool secondbit = System.Convert.ToBoolean((cloudByte >> 1) & mask);
             }
         }) ;
 
@@ -1343,11 +1342,11 @@ public class Sydelia_SYSAREN_Controller : ProtocolController
     public T GetComponentInChild<T>(Component com) where T : Component
     {
         T[] result = com.GetComponentsInChildren<T>();
-        foreach (Component temp in result)
+        foreach (T temp in result)
         {
             if (temp.gameObject != com.gameObject)
             {
-                return (T)temp;
+                return temp;
             }
         }
         return null;
