@@ -41,7 +41,7 @@ public class SydeliaMainController : MonoBehaviour
     private float time;
     void Start()
     {
-        var uiState = global::FYDUIState.Instance;
+        var uiState = FYDUIState.Instance;
         Debug.Log("Update UI");
 
         Debug.Log("Version: " + Application.version);

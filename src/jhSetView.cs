@@ -1,5 +1,4 @@
 using UnityEngine;
-using I18N = I18n;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using I18N = I18n;
 
 /// <summary>
 /// Settings panel that flips between the general page and the language page, and sets the app
@@ -23,10 +22,10 @@ public class jhSetting : MonoBehaviour
 
 	// Use this for initialization
 	void Start () {
-		FYDUIState dUIState = FYDUIState.Instance;
+		FYDUIState uiState = FYDUIState.Instance;
 		// Highlights whichever language label matches the current flag; the flag lives in
 		// FYDUIState and so survives the scene reload done by the language buttons.
-		if (dUIState.iszh_cn){
+		if (uiState.iszh_cn){
 			cnText.color = selectColor;
 			enText.color = normalColor;
 		} else {
@@ -58,13 +57,13 @@ public class jhSetting : MonoBehaviour
 	}
 
 	public void onChinaButtonTouch(){
-		FYDUIState dUIState = FYDUIState.Instance;
+		FYDUIState uiState = FYDUIState.Instance;
 		// After setting the flag the branch below always takes the ZH_CN path.
-		dUIState.iszh_cn = true;
-		if (dUIState.iszh_cn){
-			I18N.Instance.CurrentLocale = I18N.ZH_CN;
+		uiState.iszh_cn = true;
+		if (uiState.iszh_cn){
+			I18n.Instance.CurrentLocale = I18n.ZH_CN;
 		} else {
-			I18N.Instance.CurrentLocale = I18N.EN_US;
+			I18n.Instance.CurrentLocale = I18n.EN_US;
 		}
         // Reloading the scene makes every label on the screen pick up the new locale; code after
         // this call still runs in the current frame.
@@ -73,12 +72,12 @@ public class jhSetting : MonoBehaviour
 	}
 
 	public void onEnglishButtonTouch(){
-		FYDUIState dUIState = FYDUIState.Instance;
-		dUIState.iszh_cn = false;
-		if (dUIState.iszh_cn){
-			I18N.Instance.CurrentLocale = I18N.ZH_CN;
+		FYDUIState uiState = FYDUIState.Instance;
+		uiState.iszh_cn = false;
+		if (uiState.iszh_cn){
+			I18n.Instance.CurrentLocale = I18n.ZH_CN;
 		} else {
-			I18N.Instance.CurrentLocale = I18N.EN_US;
+			I18n.Instance.CurrentLocale = I18n.EN_US;
 		}
         Application.LoadLevel("jhSettings");
         return;
