@@ -288,9 +288,9 @@ public class JLRemoteDevice : MonoBehaviour
         }
         int moviSize = (int)recordFile.Position - AVI_HEADER + 4;
         WriteChunk(recordFile, "idx1", recordIndex.ToArray());
-        Texture2D size = new Texture2D(1, 1);
-        size.LoadImage(lastFrame);
-        byte[] header = AviHeader(recordFrames, GetRecordingTime(), size.width, size.height, moviSize, (int)recordFile.Length);
+        Texture2D frame = new Texture2D(1, 1);
+        frame.LoadImage(lastFrame);
+        byte[] header = AviHeader(recordFrames, GetRecordingTime(), frame.width, frame.height, moviSize, (int)recordFile.Length);
         recordFile.Position = 0;
         recordFile.Write(header, 0, header.Length);
         Debug.Log("recorded " + recordFile.Name + ": " + recordFrames + " frames");

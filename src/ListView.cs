@@ -51,7 +51,6 @@ public class ListView : MonoBehaviour {
             for (var i = 0; i < itemList.Count; i++) {
                 var go = itemList[i];
                 var rect = go.GetComponent<RectTransform>();
-                var viewportRect = GetComponent<RectTransform>();
                 Vector2 pos;
                 RectTransformUtility.ScreenPointToLocalPointInRectangle(canvas.transform as RectTransform, rect.position, null, out pos);
                 // Items that fall outside the band from -375 to 375 in canvas space lose their
