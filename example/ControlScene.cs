@@ -55,17 +55,16 @@ public static partial class Scenes
         Wire(screen, "CloduButton", "OnCloudButtonTouch");
         foreach (string[] b in ScreenButtons)
         {
-            if (screenType.GetMethod(b[1], Type.EmptyTypes) != null)
+            MethodInfo m = screenType.GetMethod(b[1], Type.EmptyTypes);
+            if (m != null)
             {
-                MethodInfo m = screenType.GetMethod(b[1], Type.EmptyTypes);
                 Button(b[0], canvas, () => m.Invoke(screen, null));
             }
         }
-        if (screen is jhControlController)
+        if (screen is jhControlController jh)
         {
             // The screen joins the check boxes itself (OnEnable); the scene joins their buttons
             // and the screen's own buttons, and keeps the boxes in the closed settings view.
-            jhControlController jh = (jhControlController)screen;
             foreach (checkBox box in new[] { jh.box1, jh.box2, jh.box3, jh.box4 })
             {
                 box.transform.SetParent(jh.setView.transform, false);

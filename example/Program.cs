@@ -136,8 +136,7 @@ public static class Program
 
     public static void Release(GameObject go)
     {
-        bool down;
-        touching.TryRemove(go, out down);
+        touching.TryRemove(go, out _);
         EngineHost.PointerUp(go, go.GetComponent<RectTransform>().position);
     }
 }

@@ -83,7 +83,7 @@ public static class SceneKit
         {
             string n = f.Name.ToLower();
             object value = f.GetValue(c);
-            bool empty = value == null || (value is UnityEngine.Object && (UnityEngine.Object)value == null);
+            bool empty = value == null || (value is UnityEngine.Object o && o == null);
             if (!empty || n.EndsWith("obj") || n.EndsWith("prefab") || (spritesOnly && f.FieldType != typeof(Sprite)))
             {
                 continue;
